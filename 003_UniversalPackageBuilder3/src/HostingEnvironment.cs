@@ -1,0 +1,46 @@
+using System.Collections.Specialized;
+using System.Text.RegularExpressions;
+using System;
+
+using Environment = System.Environment;
+
+namespace UniversalPackageBuilder3
+{
+    public static class HostingEnvironment
+    {
+        private static NameValueCollection _environmentVars = new NameValueCollection();
+        private static NameValueCollection _tmpEenvironmentVars = new NameValueCollection();
+        private static readonly Regex _envReg = new Regex(@"\$\{([0-9a-z\:]+)\}", RegexOptions.IgnoreCase);
+
+        public static void RegisterEnvironmentVar(String name, String value)
+        {
+            _environmentVars[name] = value;
+        }
+
+        public static void RegisterTmpEnvironmentVar(String name, String value)
+        {
+            _tmpEenvironmentVars[name] = value;
+        }
+
+        public static String GetEnvironmentVar(String name)
+        {
+            return _environmentVars[name] ?? "";
+        }
+
+        public static String GetTmpEnvironmentVar(String name)
+        {
+            return _tmpEenvironmentVars[name] ?? "";
+        }
+
+        public static void ResetTmpEnvironment()
+        {
+            _tmpEenvironmentVars.Clear();
+        }
+
+        public static String ExpandEnvironmentVar(String value)
+        {
+            return _envReg.Replace(Environment.ExpandEnvironmentVariables(value), 
+                x => GetTmpEnvironmentVar(x.Groups[1].Value).DefaultForEmpty(GetEnvironmentVar(x.Groups[1].Value)));
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using System.Linq;
+using System.Windows.Forms;
+using UniversalPackageBuilder3.Processor;
+
+namespace UniversalPackageBuilder3.UI.Controls
+{
+    public class PreviewTabControl : TabControl
+    {
+        public PreviewTabControl()
+        {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.ResumeLayout(false);
+
+            ImageList = new ImageList
+            {
+                ImageSize = new System.Drawing.Size(16, 16),
+                ColorDepth = ColorDepth.Depth32Bit
+            };
+
+        }
+
+        /// <summary>
+        /// 清空预览缓存与历史预览
+        /// </summary>
+        /// <remarks>不建议使用的方法</remarks>
+        public void ClearPreview()
+        {
+            // Only removes the tabs; GetPreviewHandler creates new ones as needed.
+            this.TabPages.Clear();
+        }
+        /// <summary>
+        /// 获取指定节点的预览窗体
+        /// </summary>
+        /// <param name="type">预览窗体支持的节点类型</param>
+        /// <param name="extension">预览窗体请求的扩展名</param>
+        /// <returns>如果找到则返回预览窗体，否则返回空</returns>
+        public IPreviewControl GetPreviewHandler(NodeType type, string extension)
+        {
+            IPreviewHandler reaHandler = null;
+            TabPage tabPage = null;
+            IPreviewControl preview = null;
+
+            foreach (TabPage item in this.TabPages)
+            {
+                // Each tab holds its preview control as its first control.
+                IPreviewControl cp = item.Controls[0] as IPreviewControl;
+                IPreviewHandler handler = cp.PreviewHandler;
+                // The handler's PreviewType must contain every flag of the requested type.
+                if ((handler.PreviewType & type) == type)
+                {
+                    if (type == NodeType.DetailFileNode)
+                    {
+                        // For file nodes, a tab is reused only if its handler lists the extension,
+                        // compared ignoring case. Other node types reuse the first matching tab.
+                        if (handler.SupportExtensions.Contains(extension, System.StringComparer.OrdinalIgnoreCase))
+                        {
+                            reaHandler = handler;
+                            preview = cp;
+                            tabPage = item;
+                            break;
+                        }
+                    }
+                    else
+                    {
+                        reaHandler = handler;
+                        preview = cp;
+                        tabPage = item;
+                        break;
+                    }
+                }
+            }
+            if (reaHandler == null)
+            {
+                // No open tab fits, so a new handler is requested; null means nothing can preview
+                // this node.
+                reaHandler = ProcessorManager.GetPreviewHandler(type, extension);
+                if (reaHandler == null)
+                    return null;
+                if (reaHandler.Icon != null)
+                    this.ImageList.Images.Add(reaHandler.GetType().FullName, reaHandler.Icon);
+                tabPage = new TabPage(reaHandler.Name)
+                {
+                    ImageKey = reaHandler.GetType().FullName,
+                    ImageIndex = ImageList.Images.Count - 1
+                };
+                // The tab is added first and then filled with a new preview control docked to fill
+                // it.
+                this.TabPages.Add(tabPage);
+                preview = reaHandler.CreatePreview(MainForm.InstanceForm);
+
+                var control = preview.PreviewControl;
+                control.Dock = DockStyle.Fill;
+                tabPage.Controls.Add(control);
+            }
+            // The preview being left is notified before switching. UpdatePreview then runs from
+            // OnSelectedIndexChanged, which fires only when the selection actually changes.
+            if (this.SelectedTab != null)
+                (this.SelectedTab.Controls[0] as IPreviewControl).BeforeUpdatePreview();
+            SelectTab(tabPage);
+            return preview;
+        }
+
+        protected override void OnSelectedIndexChanged(System.EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            // When a tab is shown, its preview is refreshed for the current package and the tree's
+            // selected node.
+            if (this.SelectedTab == null)
+                return;
+            (this.SelectedTab.Controls[0] as IPreviewControl).UpdatePreview(MainForm.InstanceForm.CurrentPackage, MainForm.InstanceForm.FileList.SelectedNode as FileNodeBase);
+        }
+    }
+}

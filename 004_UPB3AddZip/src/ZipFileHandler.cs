@@ -1,0 +1,131 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using FSLib.IO;
+using FSLib.Threading;
+using ICSharpCode.SharpZipLib.Zip;
+using UPB3.Add.Zip.Properties;
+using UniversalPackageBuilder3;
+using UniversalPackageBuilder3.Processor;
+namespace UPB3.Add.Zip
+{
+    public class ZipFileHandler : AbstractFileHandler, IFileHandler, IBasicInfo
+    {
+        /// <summary>
+        /// ZIP文件的文件头
+        /// </summary>
+        private const string Header = "504B0304";
+
+        /// <summary>
+        /// 获取这个文件格式的名称。
+        /// </summary>
+        public string Name
+        {
+            get {return "ZIP压缩文件";}
+        }
+
+        public string Description
+        {
+            get { return "提供对ZIP文件格式的支持"; }
+        }
+
+        public override Image Icon
+        {
+            get
+            {
+                return Resources.drawer;
+            }
+        }
+
+        public override bool SupportPack
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override string DefaultExtension
+        {
+            get { return "zip"; }
+        }
+
+        public override bool VerifyFilePath(Stream stream)
+        {
+            base.VerifyFilePath(stream);
+            if (stream.Length < Header.Length) { return false; }
+            stream.Seek(0, SeekOrigin.Begin);
+            byte[] b = new byte[4];
+            stream.Read(b, 0, b.Length);
+            return string.Compare(Header, b.ToString(false), true) == 0;
+        }
+
+        protected override void Load(RunworkEventArgs e)
+        {
+            PackageOperationEventArgs args = e.Argument as PackageOperationEventArgs;
+            Stream stream = args.Stream;
+            IPackage package = args.Package;
+            string tempRoot = package.TempRoot = this.GetWorkingPath();
+            ZipFile zip = new ZipFile(stream);
+            e.ReportProgress((int)zip.Count, 0, "正在解开"+DefaultExtension.ToUpper()+"包...");
+            package.FileCount = (int)zip.Count;
+            for (int i = 0; i < zip.Count; i++)
+            {
+                ZipEntry entry = zip[i];
+                e.ReportProgress(i + 1, "解压 " + entry.Name + " 中....");
+                if (entry.Name.EndsWith("/") || entry.Name.EndsWith("\\")) { continue; }
+                string targetFileName = Path.Combine(tempRoot, entry.Name);
+                if (!IsInsideFolder(tempRoot, targetFileName)) { continue; }
+                IPackageEntry pack = package.SelectPath(entry.Name.Replace("/", @"\"));
+                pack.Size = entry.Size;
+                pack.DataOffset = entry.Offset;
+                using (Stream sr = zip.GetInputStream(entry))
+                {
+                    byte[] b = new byte[pack.Size];
+                    Directory.CreateDirectory(Path.GetDirectoryName(targetFileName));
+                    sr.Read(b, 0, b.Length);
+                    DataEventArgs dataE = new DataEventArgs(args.Package, pack, b);
+                    this.OnDataLoad(dataE);
+                    if (dataE.IsCanceled) { continue; }
+                    IOUtilty.WriteAllBytes(targetFileName, b);
+                    this.OnDataLoaded(dataE);
+                }
+            }
+        }
+
+        private static bool IsInsideFolder(string root, string path)
+        {
+            string rootFull = Path.GetFullPath(string.IsNullOrEmpty(root) ? "." : root)
+                .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return Path.GetFullPath(path).StartsWith(rootFull, StringComparison.OrdinalIgnoreCase);
+        }
+
+        protected override void Create(RunworkEventArgs e)
+        {
+            PackageOperationEventArgs args = e.Argument as PackageOperationEventArgs;
+            Stream sr = args.Stream;
+            IPackageEntry[] enlist = args.Package.GetNodesList().ToArray();
+            enlist.ToDictionary(s=>s.FullPath);
+            e.ReportProgress(enlist.Length, 0, "正在创建ZIP包...");
+            ZipOutputStream zip = new ZipOutputStream(sr) { UseZip64 = UseZip64.Off };
+            for (int i = 0; i < enlist.Length; i++)
+            {
+                IPackageEntry node = enlist[i];
+                byte[] b = File.ReadAllBytes(node.CurrentFilePath);
+                e.ReportProgress(i + 1, "压缩 " + node + " 中....");
+                DataEventArgs dataE = new DataEventArgs(args.Package, node, b);
+                this.OnDataWrite(dataE);
+                if (dataE.IsCanceled) { continue; }
+                //先填入新建的一个ZipEntry，内容包括该对象记录在压缩包的具体位置
+                ZipEntry newEntry = new ZipEntry(node.FullPath.Replace("\\","/"));
+                zip.PutNextEntry(newEntry);
+                zip.Write(b, 0, b.Length);
+                this.OnDataWrited(dataE);
+                zip.CloseEntry();
+            }
+            zip.Flush();
+            zip.Close();
+        }
+    }
+}
