@@ -221,7 +221,7 @@ namespace UPB.ScriptEngine
         /// <param name="entry">要查找的包条目</param>
         private void GenerateMod(StringBuilder sb, List<IPackageEntry> entry)
         {
-            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.Modify).ToArray();
+            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.Modified).ToArray();
             if (nodes.Length == 0)
             {
                 return;
@@ -257,7 +257,7 @@ namespace UPB.ScriptEngine
         private void GenerateDel(StringBuilder sb, List<IPackageEntry> entry)
         {
 
-            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.Remove).ToArray();
+            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.Deleted).ToArray();
             if (nodes.Length == 0)
             {
                 return;

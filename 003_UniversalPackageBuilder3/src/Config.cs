@@ -31,6 +31,22 @@ namespace UniversalPackageBuilder3
 
         public void RestoreFormStat<T>(T form) where T: Form
         {
+            if (!this.PreserveDialogPosition)
+            {
+                return;
+            }
+            string key = typeof(T).Name;
+            Size? size = this._dlgCfg.GetSize(key + "_size");
+            Point? location = this._dlgCfg.GetPoint(key + "_location");
+            if (size.HasValue)
+            {
+                form.Size = size.Value;
+            }
+            if (location.HasValue)
+            {
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = location.Value;
+            }
         }
 
         public void SaveFormStat<T>(T form) where T: Form

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using FSLib.IO;
 using FSLib.Threading;
 using ICSharpCode.SharpZipLib.Zip;
 using UPB3.Add.Zip.Properties;
@@ -84,11 +83,11 @@ namespace UPB3.Add.Zip
                 {
                     byte[] b = new byte[pack.Size];
                     Directory.CreateDirectory(Path.GetDirectoryName(targetFileName));
-                    sr.Read(b, 0, b.Length);
+                    ICSharpCode.SharpZipLib.Core.StreamUtils.ReadFully(sr, b);
                     DataEventArgs dataE = new DataEventArgs(args.Package, pack, b);
                     this.OnDataLoad(dataE);
                     if (dataE.IsCanceled) { continue; }
-                    IOUtilty.WriteAllBytes(targetFileName, b);
+                    IOUtility.WriteAllBytes(targetFileName, b);
                     this.OnDataLoaded(dataE);
                 }
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using FSLib;
 using FSLib.Windows;
-using FSLib.Windows.Dialogs;
 using FSLib.Windows.Forms;
 using UniversalPackageBuilder3;
 using UniversalPackageBuilder3.Processor;
@@ -35,7 +34,7 @@ namespace UPB3.Addin.PackageComparer
             {
                 // Only the package's direct sub-entries are checked for a non-Normal status. Every
                 // package goes into cbDest, but only unmodified ones go into cbSrc.
-                var isModified = package.SubList.Any(s => s.Status != NodeStatus.Normal);
+                var isModified = package.SubList.Any(s => s.Status != NodeStatus.Original);
                 var pd = new PackageDescriptor(package);
                 cbDest.Items.Add(pd);
                 if (!isModified)

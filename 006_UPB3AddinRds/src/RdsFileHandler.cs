@@ -130,7 +130,7 @@ namespace UPB3.Addin.Rds
             for (int i = 0; i < files.Length; i++)
             {
                 string fileName = files[i];
-                string slicefilename = fileName.Remove(0, workpath.Length);
+                string slicefilename = fileName.Remove(0, workpath.Length).Replace(Path.DirectorySeparatorChar, '\\').Trim('\\');
                 
                 long fl = new FileInfo(fileName).Length;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using UniversalPackageBuilder3;
 using UniversalPackageBuilder3.Processor;
 using FSLib.Windows.Forms;
-using FSLib.Windows.Sys;
 
 namespace UPB.ScriptEngine.Scripting
 {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using FSLib.Windows.Forms;
-using FSLib.Windows.Sys;
 using UniversalPackageBuilder3;
 using UniversalPackageBuilder3.Processor;
 using System.IO;

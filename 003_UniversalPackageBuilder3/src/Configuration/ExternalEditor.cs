@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UniversalPackageBuilder3.Processor.Macro;
 
 namespace UniversalPackageBuilder3.Configuration
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using FSLib.IO.FileSystem;
 using FSLib.Threading;
 
 namespace UniversalPackageBuilder3.Processor

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using FSLib.IO.FileSystem;
 using FSLib.Threading;
 
 namespace UniversalPackageBuilder3.Processor

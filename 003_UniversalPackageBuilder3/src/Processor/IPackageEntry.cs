@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FSLib.IO.FileSystem;
 using FSLib.Threading;
 
 namespace UniversalPackageBuilder3.Processor

@@ -119,7 +119,7 @@ namespace UniversalPackageBuilder3.Processor
                 if (DirectoryName.IsNullOrEmpty())
                     return FileName;
                 if (_fullPath.IsNullOrEmpty())
-                    _fullPath = this.DirectoryName + Path.DirectorySeparatorChar + this.FileName;
+                    _fullPath = this.DirectoryName + "\\" + this.FileName;
                 return _fullPath;
             }
         }
@@ -271,7 +271,7 @@ namespace UniversalPackageBuilder3.Processor
                 // The directory is filled in only when the entry has none, e.g. a parent
                 // "data\img" with FileName "x" gives the child "data\img\x".
                 if (entry.DirectoryName.IsNullOrEmpty())
-                    entry.DirectoryName = Path.Combine(this.DirectoryName, this.FileName);
+                    entry.DirectoryName = this.FullPath;
 
                 List.Add(entry, null);
                 _entryDic.Add(entry.FileName, entry);
@@ -461,7 +461,7 @@ namespace UniversalPackageBuilder3.Processor
                 // whether or not the source path ended with one.
                 foreach (var file in Directory.GetFiles(path, "*.*", SearchOption.AllDirectories))
                 {
-                    var filePath = file.Remove(0, path.Length).Trim('\\');
+                    var filePath = file.Remove(0, path.Length).Replace(Path.DirectorySeparatorChar, '\\').Trim('\\');
                     var entry = Package.SelectPath(filePath);
                     entry.ReplaceWith(file, deleteBeforeReplace);
                 }

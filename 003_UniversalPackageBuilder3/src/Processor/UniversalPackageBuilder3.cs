@@ -362,7 +362,7 @@ namespace UniversalPackageBuilder3.Processor
             }
             if (file == null)
             {
-                file = this.SelectPath(System.IO.Path.Combine(entry == null ? "" : entry.FullPath, name));
+                file = this.SelectPath(entry == null ? name : entry.FullPath + "\\" + name);
             }
             file.ReplacedFilePath = path;
             file.Size = new System.IO.FileInfo(path).Length;
@@ -385,7 +385,7 @@ namespace UniversalPackageBuilder3.Processor
             // cancels includeSelf.
             string dirname = (includeSelf ? System.IO.Path.GetDirectoryName(path) : path).EnsureEndWith("\\");
             string[] files = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories);
-            string[] replace = files.Select(s => s.Remove(0, dirname.Length)).ToArray();
+            string[] replace = files.Select(s => s.Remove(0, dirname.Length).Replace(System.IO.Path.DirectorySeparatorChar, '\\')).ToArray();
             if (progressReporter != null)
             {
                 // "#file" and "#delete" with a count of 0 mark the start of a phase. Each file
@@ -397,7 +397,7 @@ namespace UniversalPackageBuilder3.Processor
                 string s = files[i];
                 FileInfo f = new FileInfo(s);
                 string r = replace[i];
-                string fullname = entry == null ? r : System.IO.Path.Combine(entry.FullPath, r);
+                string fullname = entry == null ? r : entry.FullPath + "\\" + r;
                 if (progressReporter != null)
                 {
                     progressReporter(files.Length, i + 1, s);

@@ -6,14 +6,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.FishArrayExtension;
-using System.FishCollectionExtension;
 using System.Windows.Forms;
 using FSLib.Windows.Interactive;
 using FSLib.Windows.Win32;
 using UniversalPackageBuilder3.Properties;
 using UniversalPackageBuilder3.UI.Controls;
-using System.FishValueExtension;
 
 namespace UniversalPackageBuilder3.Processor.PreviewHandlers
 {

@@ -9,7 +9,6 @@ using FSLib.Windows.Forms;
 using System.IO;
 using UniversalPackageBuilder3.UI.Dialogs;
 using System.Collections.Specialized;
-using FSLib.App.SimpleUpdater.Wrapper;
 
 namespace UniversalPackageBuilder3.UI.Controls
 {

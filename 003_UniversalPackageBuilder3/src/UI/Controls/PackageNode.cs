@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniversalPackageBuilder3.Processor;
 using System.Windows.Forms;
-using FSLib.App.SimpleUpdater.Wrapper;
 using System.Drawing;
 
 namespace UniversalPackageBuilder3.UI.Controls

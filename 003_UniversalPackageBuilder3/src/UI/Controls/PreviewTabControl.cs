@@ -88,14 +88,14 @@ namespace UniversalPackageBuilder3.UI.Controls
                     ImageKey = reaHandler.GetType().FullName,
                     ImageIndex = ImageList.Images.Count - 1
                 };
-                // The tab is added first and then filled with a new preview control docked to fill
-                // it.
-                this.TabPages.Add(tabPage);
+                // The tab is filled with a new preview control docked to fill it before it is
+                // added, since adding the first tab already selects it.
                 preview = reaHandler.CreatePreview(MainForm.InstanceForm);
 
                 var control = preview.PreviewControl;
                 control.Dock = DockStyle.Fill;
                 tabPage.Controls.Add(control);
+                this.TabPages.Add(tabPage);
             }
             // The preview being left is notified before switching. UpdatePreview then runs from
             // OnSelectedIndexChanged, which fires only when the selection actually changes.

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using FSLib.Windows.Chooser;
 using UniversalPackageBuilder3.Configuration;
 
 namespace UniversalPackageBuilder3.UI.Dialogs.OptionPanel
