@@ -83,7 +83,7 @@ namespace UPB3.Add.Zip
                 {
                     byte[] b = new byte[pack.Size];
                     Directory.CreateDirectory(Path.GetDirectoryName(targetFileName));
-                    ICSharpCode.SharpZipLib.Core.StreamUtils.ReadFully(sr, b);
+                    sr.Read(b, 0, b.Length);
                     DataEventArgs dataE = new DataEventArgs(args.Package, pack, b);
                     this.OnDataLoad(dataE);
                     if (dataE.IsCanceled) { continue; }
