@@ -51,7 +51,9 @@ namespace UPB3.ExternalEditor.Gmd
                 else
                 {
                     _value = value;
-                    IsChanged = true;
+                    // An item already marked changed gets no StateChanged from IsChanged, so it is
+                    // raised here for the views that show the value.
+                    if (IsChanged) OnStateChanged(); else IsChanged = true;
                 }
             }
         }
@@ -79,7 +81,7 @@ namespace UPB3.ExternalEditor.Gmd
                         data = new[] { (byte)Value };
                         break;
                     case GmdNodeType.Char:
-                        data = BitConverter.GetBytes((short)Value);
+                        data = BitConverter.GetBytes((char)Value);
                         break;
                     case GmdNodeType.Word:
                         data = BitConverter.GetBytes((ushort)Value);
@@ -101,6 +103,9 @@ namespace UPB3.ExternalEditor.Gmd
                         break;
                     case GmdNodeType.Int64:
                         data = BitConverter.GetBytes((long)Value);
+                        break;
+                    case GmdNodeType.UInt64:
+                        data = BitConverter.GetBytes((ulong)Value);
                         break;
                     case GmdNodeType.Double:
                         data = BitConverter.GetBytes((double)Value);

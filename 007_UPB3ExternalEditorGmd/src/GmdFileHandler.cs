@@ -1,5 +1,4 @@
 using System.Drawing;
-using FSLib.Windows.Dialogs;
 using UniversalPackageBuilder3.Processor;
 using UniversalPackageBuilder3.UI.Controls;
 using UPB3.ExternalEditor.Gmd.Properties;
@@ -13,7 +12,7 @@ namespace UPB3.ExternalEditor.Gmd
 	public class GmdFileHandler : BasicInfo, IPreviewHandler
 	{
 		private UniversalPackageBuilder3.MainForm _mainForm;
-		public NodeType PreviewType { get { return UniversalPackageBuilder3.UI.Controls.NodeType.File; } }
+		public NodeType PreviewType { get { return UniversalPackageBuilder3.UI.Controls.NodeType.DetailFileNode; } }
 
 		public string[] SupportExtensions { get { return new[] { "gmd", "txd" }; } }
 

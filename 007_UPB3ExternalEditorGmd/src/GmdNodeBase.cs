@@ -67,6 +67,7 @@ namespace UPB3.ExternalEditor.Gmd
 					case GmdNodeType.DWord: length += 8; break;
 					case GmdNodeType.Int: length += 8; break;
 					case GmdNodeType.Int64: length += 12; break;
+					case GmdNodeType.UInt64: length += 12; break;
 					case GmdNodeType.Double: length += 12; break;
 					// Types with no fixed size throw here, so they must override this property.
 					default: throw new Exception();
@@ -201,6 +202,10 @@ namespace UPB3.ExternalEditor.Gmd
 				case 14:
 					Assert(stream.ReadInt32() == 8, "0xe标签类型，但长度不为8字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadInt64() };
+					break;
+				case 17:
+					Assert(stream.ReadInt32() == 8, "0x11标签类型，但长度不为8字节，位置：0x" + addr.ToString("X8"));
+					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = BitConverter.ToUInt64(stream.ReadBuffer(8), 0) };
 					break;
 
 				case 15:

@@ -188,6 +188,11 @@ namespace UPB3.ExternalEditor.Gmd.UI
             // The drag source is cleared before any early return, so a refused drop leaves no drag
             // pending.
             _src = null;
+            // Dropped files carry no source node; they are left to the control that holds this view.
+            if (item == null)
+            {
+                return;
+            }
             if (!item.Node.NodeName.IsNullOrEmpty())
             {
                 if (dest.Nodes.Cast<NodeBase>().Any(s => s.Node.NodeName == item.Node.NodeName))
@@ -416,6 +421,26 @@ namespace UPB3.ExternalEditor.Gmd.UI
             ctxPaste.Enabled = obj.CanAccept((_cutSrc ?? _copySrc)?.Node);
             ctxCut.Enabled = obj.CanRemove;
             ctxRemove.Enabled = obj.CanRemove;
+        }
+
+        /// <summary>
+        /// Mono does not run the shortcut keys of a context menu that is not open, so they are run
+        /// here, after the same checks as opening the menu.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            var item = ctx.Items.OfType<ToolStripMenuItem>().FirstOrDefault(s => s.ShortcutKeys == keyData);
+            if (item == null)
+            {
+                return base.ProcessCmdKey(ref msg, keyData);
+            }
+            var e = new CancelEventArgs();
+            Ctx_Opening(ctx, e);
+            if (!e.Cancel && item.Enabled)
+            {
+                item.PerformClick();
+            }
+            return true;
         }
 
         private void FileTreeView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)

@@ -51,7 +51,10 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs
             AssignNodeType();
             // Re-runs the active text handler so Value and Buffer are parsed again for the type
             // that is selected now, before they are checked below.
-            CbType_SelectedIndexChanged(null, null);
+            if (radValue.Checked)
+                TxtValue_TextChanged(null, null);
+            else if (radHex.Checked)
+                TxtHex_TextChanged(null, null);
             // Groups and lists carry no value. Every property type needs a successful parse.
             if (NodeType != GmdNodeType.Data && NodeType != GmdNodeType.Array)
             {

@@ -1,5 +1,3 @@
-using UniversalPackageBuilder3.Core.Game.Character.Gmd.V1;
-using UniversalPackageBuilder3.IO.UI.TreeView;
 
 namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
 {

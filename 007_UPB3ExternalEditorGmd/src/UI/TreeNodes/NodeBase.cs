@@ -189,10 +189,10 @@ namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
                 (Node as GmdArray).AddNode((GmdArrayElement)node);
 
             // Both the parent and the new item are marked so that each tree entry listening to
-            // them turns red.
+            // them turns red; the new item's entry is made first, so that it is listening.
+            AppendChildren(this, new List<GmdNodeBase> { node });
             Node.MarkChanged();
             node.MarkChanged();
-            AppendChildren(this, new List<GmdNodeBase> { node });
 
             // AppendChildren adds the new entry at the end, so the last child is the entry just
             // created. It is expanded and returned so the caller can select it.
@@ -211,9 +211,9 @@ namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
             if (!CanRemove)
                 throw new System.InvalidOperationException();
 
-            // The root entry has a null Node, so removing a direct child of the root leaves parent
-            // null and fails at MarkChanged.
-            var parent = (Parent as NodeBase).Node;
+            // The root entry has a null Node, so for a direct child of the root the file's root
+            // item is the parent.
+            var parent = (Parent as NodeBase).Node ?? File.Root;
 
             if (parent is GmdNode)
                 (parent as GmdNode).RemoveNode(Node);
