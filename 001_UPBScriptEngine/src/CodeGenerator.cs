@@ -113,17 +113,18 @@ namespace UPB.ScriptEngine
                 sb.AppendLine("# --------------------------------------------------");
             }
             // This description line is written even when comments are off, so a null Desc still
-            // yields a lone "# " line that the engine skips as a comment.
-            sb.AppendLine("# " + (Desc ?? ""));
+            // yields a lone "# " line that the engine skips as a comment; each further line of a
+            // multi-line description is commented too.
+            sb.AppendLine("# " + (Desc ?? "").Replace("\n", "\n# "));
             if (OptComment)
             {
                 sb.AppendLine("# --------------------------------------------------");
             }
             if (OptPrompt && !string.IsNullOrEmpty(Desc))
             {
-                // Quotes and line breaks are escaped so a multi-line description stays one quoted
-                // argument on one script line.
-                sb.AppendLine("MessageBox \"" + Desc.Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\"");
+                // Backslashes, quotes and line breaks are escaped so a multi-line description stays
+                // one quoted argument on one script line.
+                sb.AppendLine("MessageBox \"" + Desc.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\"");
                 if (OptComment)
                 {
                     sb.AppendLine("# --------------------------------------------------");
