@@ -8,7 +8,6 @@ using FSLib.Windows.Forms;
 using UniversalPackageBuilder.Addin.Rdb.Properties;
 using UniversalPackageBuilder3.Processor;
 using UniversalPackageBuilder3;
-using UniversalPackageBuilder3.Processor.Container;
 
 namespace UniversalPackageBuilder.Addin.Rdb
 {
@@ -71,10 +70,10 @@ namespace UniversalPackageBuilder.Addin.Rdb
             _handler = new RdbFileHandler();
             _handler.PackageOpened += (s, e) =>
             {
-                _event.Set();
                 // Only successfully opened packages are listed, so failed ones are never scanned
                 // for GFT files.
                 folderList.Add(_handler.TargetPath);
+                _event.Set();
             };
             _handler.PackageOpenFailed += (s, e) =>
             {
@@ -105,10 +104,10 @@ namespace UniversalPackageBuilder.Addin.Rdb
                     //将解压到“选定目录+相对文件夹位置+文件名”的位置 如果“保留目录结构”选项未选择将直接导出到目标目录
                     if (chkExportKeepStructure.Checked)
                     {
-                        // Turns the full path into one relative to the source root. For example,
-                        // _src "D:\in" and file "D:\in\a\b.rdb" give "a\b.rdb". Trim makes this
-                        // work whether or not _src ends with a backslash.
-                        path = files[i].Remove(0, _src.Length).Trim('\\');
+                        // Turns the full path into one relative to the source root, without the
+                        // extension. For example, _src "D:\in" and file "D:\in\a\b.rdb" give
+                        // "a\b". Trim makes this work whether or not _src ends with a separator.
+                        path = System.IO.Path.ChangeExtension(files[i].Remove(0, _src.Length).Trim('\\', '/'), null);
 
                     }
                     path = System.IO.Path.Combine(_dest, path);

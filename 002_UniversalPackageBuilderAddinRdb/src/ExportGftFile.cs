@@ -39,10 +39,10 @@ namespace UniversalPackageBuilder.Addin.Rdb
         private int DoExport(string savepath)
         {
             var fm = MainForm.InstanceForm;
-            // The trailing backslash makes Substring(dirIndex) return a relative path with no
+            // The trailing separator makes Substring(dirIndex) return a relative path with no
             // leading separator. Otherwise Path.Combine would treat it as rooted and drop
             // savepath.
-            var dir = fm.CurrentPackage.GetFullPhysicsPath(fm.CurrentPackageEntry).EnsureEndWith(@"\");
+            var dir = fm.CurrentPackage.GetFullPhysicsPath(fm.CurrentPackageEntry).EnsureEndWith(Path.DirectorySeparatorChar.ToString());
             var dirIndex = dir.Length;
             var include = chkIncludeImages.Checked;
             tipBarMessage1.ApplyColorSchema(FSLib.Windows.Drawing.ColorSchema.GetSysColorSchema(0));

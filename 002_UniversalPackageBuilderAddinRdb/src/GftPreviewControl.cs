@@ -85,6 +85,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 tslInfo.Text = "";
                 return;
             }
+            tsSaveAs.Enabled = true;
 
             string imageType;
             Image image = GftProcessor.ConvertToImage(_package.GetFullPhysicsPath(_nodeBase.PackageEntry), out imageType);

@@ -18,7 +18,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
         /// <summary>
         /// 获取当前预览管理器所对应的文件预览类型
         /// </summary>
-        public NodeType PreviewType { get { return NodeType.File; } }
+        public NodeType PreviewType { get { return NodeType.DetailFileNode; } }
 
         /// <summary>
         /// 获取当前预览管理器支持的文件格式

@@ -85,7 +85,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
         /// <returns></returns>
         internal static bool IsHeaderMatches(byte[] source)
         {
-            return source.Length >= 16 && string.Compare(BitConverter.ToString(source, 0, 4), "54-47-46-00", true) == 0;
+            return source.Length >= 0x12 && string.Compare(BitConverter.ToString(source, 0, 4), "54-47-46-00", true) == 0;
         }
 
         /// <summary>
