@@ -22,7 +22,7 @@ namespace UniversalPackageBuilder3
 
         static Env()
         {
-            TempDirectory = Environment.ExpandEnvironmentVariables(@"%TEMP%\UPB3");
+            TempDirectory = Path.Combine(Environment.ExpandEnvironmentVariables("%TEMP%"), "UPB3");
         }
 
         public static IPackage CreatePackage()

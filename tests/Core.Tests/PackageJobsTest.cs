@@ -13,18 +13,20 @@ namespace Core.Tests
         /// <summary>Makes a package of the given handler from a folder of files and saves it.</summary>
         private static string MakePackage(string handler, string ext, params string[] files)
         {
-            var package = App.Form.CreateNewPackage(App.Handler(handler));
-            package.AddDirectory(null, App.MakeFiles(files), false, null, false, null, App.Form.AddDirectoryCallback);
+            var source = App.MakeFiles(files);
+            var package = App.Ui(() => App.Form.CreateNewPackage(App.Handler(handler)));
+            App.Ui(() => package.AddDirectory(null, source, false, null, false, null, App.Form.AddDirectoryCallback));
             var path = Path.Combine(App.NewFolder(), "p." + ext);
             Assert.True(App.Save(package, path));
             Assert.Equal(path, package.Path);
-            Assert.True(App.Form.FileList.ClosePackage(package));
+            Assert.True(App.Close(package));
             return path;
         }
 
         [Theory]
         [InlineData("ZipFileHandler", "zip")]
         [InlineData("RdsFileHandler", "rds")]
+        [InlineData("RdbFileHandler", "rdb")]
         public void NewEditSaveAndReopenKeepsTreeAndBytes(string handler, string ext)
         {
             var path = MakePackage(handler, ext, "a.txt", "A", "dir/sub/b.txt", "B", "dir/中文.txt", "C", "old.txt", "O");
@@ -32,52 +34,65 @@ namespace Core.Tests
             Assert.Equal("B", File.ReadAllText(package.GetNodeByPath(@"dir\sub\b.txt").CurrentFilePath));
 
             var extra = App.MakeFiles("new.txt", "N", "z.txt", "Z");
-            Assert.True(App.Form.AddFileNode(package, package.GetNodeByPath("dir"), Path.Combine(extra, "new.txt"), false));
-            package.GetNodeByPath("a.txt").ReplacedFilePath = Path.Combine(extra, "z.txt");
-            package.GetNodeByPath("old.txt").MarkRemove();
+            App.Ui(() =>
+            {
+                Assert.True(App.Form.AddFileNode(package, package.GetNodeByPath("dir"), Path.Combine(extra, "new.txt"), false));
+                package.GetNodeByPath("a.txt").ReplacedFilePath = Path.Combine(extra, "z.txt");
+                package.GetNodeByPath("old.txt").MarkRemove();
+            });
             Assert.True(App.Save(package, path));
-            App.Form.FileList.ClosePackage(package);
+            App.Close(package);
 
             package = App.Open(path);
             var names = package.GetNodesList().Select(s => s.FullPath).OrderBy(s => s).ToArray();
             Assert.Equal(new[] { "a.txt", @"dir\new.txt", @"dir\sub\b.txt", @"dir\中文.txt" }, names);
             Assert.Equal("Z", File.ReadAllText(package.GetNodeByPath("a.txt").CurrentFilePath));
             Assert.Equal("N", File.ReadAllText(package.GetNodeByPath(@"dir\new.txt").CurrentFilePath));
-            var tree = App.Form.FileList.FindNode(package, @"dir\sub");
-            Assert.Equal(NodeType.FolderNode, tree.NodeType);
-            Assert.True(App.Form.FileList.ClosePackage(package));
+            Assert.Equal(NodeType.FolderNode, App.Ui(() => App.Form.FileList.FindNode(package, @"dir\sub").NodeType));
+            Assert.True(App.Close(package));
         }
 
         [Fact]
-        public void OpenSelectsPackageAndShowsFolderPreviewOnceOnly()
+        public void OpenIsOnceAndTreeNodesAreFoundByPath()
         {
-            var path = MakePackage("ZipFileHandler", "zip", "x.txt", "1");
+            var path = MakePackage("ZipFileHandler", "zip", "d/Sub/x.txt", "1");
             var package = App.Open(path);
-            Assert.Same(package, App.Form.CurrentPackage);
-            Assert.True(App.Form.OpenPackage(path));
-            Assert.Equal(1, App.Form.AllPackages.Count(s => s == package));
-            App.Form.FileList.ClosePackage(package);
+            Assert.Same(package, App.Ui(() => App.Form.CurrentPackage));
+            Assert.True(App.Ui(() => App.Form.OpenPackage(path)));
+            Assert.Equal(1, App.Ui(() => App.Form.AllPackages.Count(s => s == package)));
+            App.Ui(() =>
+            {
+                var list = App.Form.FileList;
+                Assert.Equal("x.txt", list.FindNode(package, "/D\\sub/X.TXT/").Text);
+                Assert.Same(list.FindNode(package, package.GetNodeByPath(@"d\Sub")), list.FindNode(package, "d/sub"));
+                Assert.IsType<PackageNode>(list.FindNode(package, ""));
+                Assert.Null(list.FindNode(package, "d/none"));
+            });
+            App.Close(package);
         }
 
         [Fact]
         public void SearchStepsThroughMatchesWithinBounds()
         {
             var package = App.Open(MakePackage("ZipFileHandler", "zip", "key1.txt", "1", "d/key2.txt", "2", "other.txt", "3"));
-            var list = App.Form.FileList;
-            // Folders come before files in the tree, so d\key2.txt is the first match.
-            list.SearchNext("KEY");
-            Assert.Equal("key2.txt", list.SelectedNode.Text);
-            Assert.True(list.HasNextSearchResult);
-            Assert.False(list.HasPrevSearchResult);
-            list.SearchNext("KEY");
-            list.SearchNext("KEY");
-            Assert.Equal("key1.txt", list.SelectedNode.Text);
-            Assert.False(list.HasNextSearchResult);
-            list.SearchPrev("KEY");
-            Assert.Equal("key2.txt", list.SelectedNode.Text);
-            list.SearchNext("nothing");
-            Assert.False(list.HasNextSearchResult || list.HasPrevSearchResult);
-            list.ClosePackage(package);
+            App.Ui(() =>
+            {
+                var list = App.Form.FileList;
+                // Folders come before files in the tree, so d\key2.txt is the first match.
+                list.SearchNext("KEY");
+                Assert.Equal("key2.txt", list.SelectedNode.Text);
+                Assert.True(list.HasNextSearchResult);
+                Assert.False(list.HasPrevSearchResult);
+                list.SearchNext("KEY");
+                list.SearchNext("KEY");
+                Assert.Equal("key1.txt", list.SelectedNode.Text);
+                Assert.False(list.HasNextSearchResult);
+                list.SearchPrev("KEY");
+                Assert.Equal("key2.txt", list.SelectedNode.Text);
+                list.SearchNext("nothing");
+                Assert.False(list.HasNextSearchResult || list.HasPrevSearchResult);
+            });
+            App.Close(package);
         }
 
         [Fact]
@@ -85,9 +100,9 @@ namespace Core.Tests
         {
             var package = App.Open(MakePackage("ZipFileHandler", "zip", "x.txt", "1"));
             Assert.True(Directory.Exists(package.TempRoot));
-            Assert.True(App.Form.FileList.ClosePackage(package));
+            Assert.True(App.Close(package));
             Assert.False(Directory.Exists(package.TempRoot));
-            Assert.DoesNotContain(package, App.Form.AllPackages);
+            Assert.DoesNotContain(package, App.Ui(() => App.Form.AllPackages));
         }
 
         [Fact]
@@ -95,14 +110,17 @@ namespace Core.Tests
         {
             var package = App.Open(MakePackage("ZipFileHandler", "zip", "x.txt", "1", "y.txt", "2"));
             var extra = App.MakeFiles("n.txt", "N");
-            package.AddFile(null, Path.Combine(extra, "n.txt"), null);
-            package.GetNodeByPath("x.txt").ReplacedFilePath = Path.Combine(extra, "n.txt");
-            package.GetNodeByPath("y.txt").MarkRemove();
-            package.Restore();
-            Assert.Null(package.GetNodeByPath("n.txt"));
-            Assert.All(package.SubList, s => Assert.Equal(NodeStatus.Original, s.Status));
-            Assert.Equal("1", File.ReadAllText(package.GetNodeByPath("x.txt").CurrentFilePath));
-            App.Form.FileList.ClosePackage(package);
+            App.Ui(() =>
+            {
+                package.AddFile(null, Path.Combine(extra, "n.txt"), null);
+                package.GetNodeByPath("x.txt").ReplacedFilePath = Path.Combine(extra, "n.txt");
+                package.GetNodeByPath("y.txt").MarkRemove();
+                package.Restore();
+                Assert.Null(package.GetNodeByPath("n.txt"));
+                Assert.All(package.SubList, s => Assert.Equal(NodeStatus.Original, s.Status));
+                Assert.Equal("1", File.ReadAllText(package.GetNodeByPath("x.txt").CurrentFilePath));
+            });
+            App.Close(package);
         }
     }
 }

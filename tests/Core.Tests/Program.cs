@@ -6,6 +6,9 @@ using UniversalPackageBuilder3;
 using UniversalPackageBuilder3.Processor;
 using Xunit;
 
+// The tests share one main window, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Core.Tests
 {
     /// <summary>
@@ -17,26 +20,51 @@ namespace Core.Tests
         static App()
         {
             Config.Current.GetType().GetMethod("Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Config.Current, null);
+            // No update check at start; the update test runs its own.
+            Config.Current.UpdateMethod = 0;
             ProcessorManager.Initialize();
-            Form = new MainForm();
-            Form.Show();
+            // The window lives on a thread of its own with its message loop, as in the program; the
+            // tests run their steps there through Ui.
+            // (The thread must not touch App's statics while this constructor runs.)
+            var ready = new System.Threading.ManualResetEvent(false);
+            MainForm form = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                form = new MainForm();
+                form.Shown += (s, e) => ready.Set();
+                Application.Run(form);
+            }) { IsBackground = true };
+            thread.SetApartmentState(System.Threading.ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            Form = form;
         }
 
         public static MainForm Form { get; private set; }
+
+        /// <summary>Runs a step on the window's thread.</summary>
+        public static void Ui(Action action)
+        {
+            Form.Invoke(action);
+        }
+
+        public static T Ui<T>(Func<T> func)
+        {
+            return (T)Form.Invoke(func);
+        }
 
         public static IFileHandler Handler(string typeName)
         {
             return ProcessorManager.FileHandlers.First(s => s.GetType().Name == typeName);
         }
 
-        /// <summary>Runs the message loop until the condition holds (at most 20 s).</summary>
-        public static void PumpUntil(Func<bool> condition)
+        /// <summary>Waits until the condition, checked on the window's thread, holds (at most 20 s).</summary>
+        public static void WaitUntil(Func<bool> condition)
         {
             var end = DateTime.Now.AddSeconds(20);
-            while (!condition())
+            while (!Ui(condition))
             {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
+                Assert.True(DateTime.Now < end, "timed out: " + Ui(() => Form.StatusLabel.Text));
                 System.Threading.Thread.Sleep(10);
             }
         }
@@ -44,9 +72,14 @@ namespace Core.Tests
         /// <summary>Opens a file through the main window and waits until its package is in the tree.</summary>
         public static IPackage Open(string path)
         {
-            Assert.True(Form.OpenPackage(path));
-            PumpUntil(() => Form.FileList.GetOpenedPackage(path) != null);
-            return Form.FileList.GetOpenedPackage(path);
+            Assert.True(Ui(() => Form.OpenPackage(path)));
+            WaitUntil(() => Form.FileList.GetOpenedPackage(path) != null);
+            return Ui(() => Form.FileList.GetOpenedPackage(path));
+        }
+
+        public static bool Close(IPackage package)
+        {
+            return Ui(() => Form.FileList.ClosePackage(package));
         }
 
         /// <summary>Saves through the main window and waits for the result; true when PackageSaved came.</summary>
@@ -58,9 +91,9 @@ namespace Core.Tests
             FileHandlerEventsRouter.PackageCreateFailed += failed;
             try
             {
-                if (!Form.SavePackage(package, path))
+                if (!Ui(() => Form.SavePackage(package, path)))
                     return false;
-                PumpUntil(() => saved.HasValue);
+                WaitUntil(() => saved.HasValue);
                 return saved.Value;
             }
             finally
