@@ -180,8 +180,13 @@ namespace UniversalPackageBuilder3
         private void UpdateSelection()
         {
             var node = this.FileList.SelectedNode as FileNodeBase;
+            this.packageInfo.Visible = node != null;
             if (node == null)
+            {
+                // Nothing is left selected after the last package is closed.
+                this.previewTab.ClearPreview();
                 return;
+            }
             this.packageInfo.UpdatePreview(node.Package, node);
             var entry = node.PackageEntry;
             if (entry != null && !entry.IsDirectory)
@@ -361,6 +366,7 @@ namespace UniversalPackageBuilder3
             if (error != null)
             {
                 Logger.LogError("保存 “{0}” 失败：{1}", Path.GetFileName(save.Value), error);
+                this.SetStatusText("保存失败。");
                 Error("保存文件失败：" + error);
                 return;
             }
