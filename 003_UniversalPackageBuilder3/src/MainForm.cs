@@ -563,7 +563,7 @@ namespace UniversalPackageBuilder3
 
             this.FileList = new OpenedFileList();
             this.search = new Search { Dock = DockStyle.Top };
-            this.packageInfo = new PackageInfo { Dock = DockStyle.Bottom, Height = 170 };
+            this.packageInfo = new PackageInfo { Dock = DockStyle.Bottom, Height = 170, Visible = false };
             this.previewTab = new PreviewTabControl { Dock = DockStyle.Fill };
             this.logView = new LogView { Dock = DockStyle.Fill };
 
