@@ -184,7 +184,14 @@ namespace FSLib.Windows.Forms
                 {
                     Exception = ex;
                 }
-                BeginInvoke(new Action(Close));
+                try
+                {
+                    BeginInvoke(new Action(Close));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The dialog was closed already.
+                }
             }) { IsBackground = true };
             thread.Start();
         }

@@ -49,7 +49,7 @@ namespace ScriptEngine.Tests
                 Form = new MainForm();
                 Form.Shown += (s, e) => ready.Set();
                 var timer = new Timer { Interval = 100, Enabled = true };
-                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Modal).ToList().ForEach(f => f.DialogResult = Answer);
+                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Modal && !(f is FSLib.Windows.Forms.WaitingDialog)).ToList().ForEach(f => f.DialogResult = Answer);
                 Application.Run(Form);
             }) { IsBackground = true };
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
