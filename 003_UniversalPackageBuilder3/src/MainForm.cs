@@ -189,8 +189,7 @@ namespace UniversalPackageBuilder3
             }
             this.packageInfo.UpdatePreview(node.Package, node);
             var entry = node.PackageEntry;
-            if (entry != null && !entry.IsDirectory)
-                this.editorMenu.BindExtension(entry.CurrentFilePath);
+            this.editorMenu.BindExtension(entry != null && !entry.IsDirectory ? entry.CurrentFilePath : "");
             var preview = this.previewTab.GetPreviewHandler(node.NodeType, entry == null ? "" : entry.Extension);
             if (preview != null)
                 preview.UpdatePreview(node.Package, node);
@@ -257,7 +256,9 @@ namespace UniversalPackageBuilder3
             if (index == 0)
             {
                 this.SetStatusText(path == "#delete" ? "正在检查要删除的文件..." : "正在添加文件...");
-                this.SetStatusProgress(count, 0);
+                // The delete phase reports no steps and an empty folder none at all, so the bar is
+                // shown only while files are to come.
+                this.SetStatusProgress(count, path == "#file" && count > 0 ? 0 : -1);
                 return;
             }
             this.SetStatusText("正在添加 " + path);

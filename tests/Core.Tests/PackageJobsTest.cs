@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UniversalPackageBuilder3;
+using UniversalPackageBuilder3.Configuration;
 using UniversalPackageBuilder3.Processor;
 using UniversalPackageBuilder3.UI.Controls;
 using Xunit;
@@ -103,6 +104,47 @@ namespace Core.Tests
             Assert.True(App.Close(package));
             Assert.False(Directory.Exists(package.TempRoot));
             Assert.DoesNotContain(package, App.Ui(() => App.Form.AllPackages));
+        }
+
+        [Fact]
+        public void EditorGetsTheFileOfAnEntryInAFolder()
+        {
+            var package = App.Open(MakePackage("ZipFileHandler", "zip", "sub/e.txt", "E"));
+            var copy = Path.Combine(App.NewFolder(), "copy.txt");
+            var editor = new ExternalEditor(-1, "/bin/cp", "\"{0}\" \"" + copy + "\"") { Extension = "txt" };
+            Config.Current.ExternalEditorManager.Add(editor);
+            try
+            {
+                App.Ui(() =>
+                {
+                    App.Form.FileList.SelectedNode = App.Form.FileList.FindNode(package, @"sub\e.txt");
+                    var menu = (ExternalEditorMenuItem)typeof(MainForm).GetField("editorMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App.Form);
+                    menu.DropDownItems.Cast<System.Windows.Forms.ToolStripItem>().First(s => s.Tag == editor).PerformClick();
+                });
+                App.WaitUntil(() => File.Exists(copy) && new FileInfo(copy).Length > 0);
+                Assert.Equal("E", File.ReadAllText(copy));
+            }
+            finally
+            {
+                Config.Current.ExternalEditorManager.Remove(editor);
+                App.Close(package);
+            }
+        }
+
+        [Fact]
+        public void ClosingWithAnEntrySelectedLeavesNothingShown()
+        {
+            var package = App.Open(MakePackage("ZipFileHandler", "zip", "d/x.txt", "1"));
+            App.Ui(() =>
+            {
+                var list = App.Form.FileList;
+                list.SelectedNode = list.FindNode(package, @"d\x.txt");
+                Assert.True(list.ClosePackage());
+                Assert.Null(App.Form.CurrentPackage);
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                Assert.Empty(((PreviewTabControl)typeof(MainForm).GetField("previewTab", flags).GetValue(App.Form)).TabPages);
+                Assert.False(((System.Windows.Forms.Control)typeof(MainForm).GetField("packageInfo", flags).GetValue(App.Form)).Visible);
+            });
         }
 
         [Fact]

@@ -82,6 +82,8 @@ namespace UniversalPackageBuilder3.Configuration
         }
         public void Launch(string file, ExternalEditor editor)
         {
+            // Another program gets the path with the host's separator.
+            file = file.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             // With no editor, the system's associated program opens the file, and failures are
             // logged.
             if (editor == null)

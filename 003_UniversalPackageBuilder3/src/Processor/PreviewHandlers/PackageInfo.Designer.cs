@@ -86,6 +86,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             // 
             // lblType
             // 
+            this.lblType.AutoSize = true;
             this.lblType.Location = new System.Drawing.Point(88, 84);
             this.lblType.Name = "lblType";
             this.lblType.Size = new System.Drawing.Size(271, 12);

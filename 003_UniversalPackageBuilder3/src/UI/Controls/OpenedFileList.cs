@@ -49,6 +49,10 @@ namespace UniversalPackageBuilder3.UI.Controls
             // Keeps the normal label drawing; this handler only paints an extra tag to the right
             // of it.
             e.DrawDefault = true;
+            // Mono draws a focused selection's label in the highlight text colour without filling
+            // the highlight behind it.
+            if (e.Node.IsSelected && this.Focused)
+                e.Graphics.FillRectangle(SystemBrushes.Highlight, e.Bounds);
 
             FileNodeBase node = e.Node as FileNodeBase;
 
@@ -336,6 +340,9 @@ namespace UniversalPackageBuilder3.UI.Controls
             }
             catch (Exception) { }
             node.Remove();
+            // Mono keeps a removed entry selected when the package's node itself was not.
+            if (this.SelectedNode != null && this.SelectedNode.TreeView == null)
+                this.SelectedNode = null;
             // Raises AfterSelect with a null argument so listeners refresh once the node is gone.
             // Handlers must therefore accept null.
             this.OnAfterSelect(null);
