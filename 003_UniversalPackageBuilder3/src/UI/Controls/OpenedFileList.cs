@@ -46,7 +46,7 @@ namespace UniversalPackageBuilder3.UI.Controls
 
         void OpenedFileList_DrawNode(object sender, DrawTreeNodeEventArgs e)
         {
-            // Keeps the normal label drawing; this handler only paints an extra tag to the right
+            // Keeps the normal label drawing; this handler paints an extra tag to the right
             // of it.
             e.DrawDefault = true;
             // Mono draws a focused selection's label in the highlight text colour without filling
