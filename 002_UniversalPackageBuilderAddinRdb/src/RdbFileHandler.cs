@@ -86,9 +86,15 @@ namespace UniversalPackageBuilder.Addin.Rdb
             {
                 e.ReportProgress(fileIndex + 1);
                 string fileName = ReadUnicodeString(stream);
+                long dataOffset = ReadInt64(stream);
+                long size = ReadInt64(stream);
+                if (!IsInsideDirectory(tempPath, Path.Combine(tempPath, fileName)))
+                {
+                    continue;
+                }
                 var entry = package.SelectPath(fileName);
-                entry.DataOffset = ReadInt64(stream);
-                entry.Size = ReadInt64(stream);
+                entry.DataOffset = dataOffset;
+                entry.Size = size;
 
                 fileNodes.Add(entry);
             }

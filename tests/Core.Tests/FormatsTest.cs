@@ -54,7 +54,7 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void RdbEntryOutsideTheWorkFolderIsNotWritten()
+        public void RdbEntryOutsideTheWorkFolderIsSkipped()
         {
             var names = new[] { @"..\evil.txt", "ok.txt" };
             var index = new MemoryStream();
@@ -82,6 +82,7 @@ namespace Core.Tests
             var package = App.Open(path);
             Assert.Equal("ok.txt", File.ReadAllText(Path.Combine(package.TempRoot, "ok.txt")));
             Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(package.TempRoot), "evil.txt")));
+            Assert.Null(package.GetNodeByPath(@"..\evil.txt"));
             App.Close(package);
         }
     }
