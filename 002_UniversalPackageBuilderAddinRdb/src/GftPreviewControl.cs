@@ -85,10 +85,10 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 tslInfo.Text = "";
                 return;
             }
-            tsSaveAs.Enabled = true;
 
             string imageType;
             Image image = GftProcessor.ConvertToImage(_package.GetFullPhysicsPath(_nodeBase.PackageEntry), out imageType);
+            tsSaveAs.Enabled = image != null;
 
             pbPreview.Image = image ?? Resources.PreviewError;
 
