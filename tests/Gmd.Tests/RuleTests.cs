@@ -141,6 +141,25 @@ namespace Gmd.Tests
             Assert.Equal(new[] { "[Depth]   2", "[Alpha]   200" }, inner.Nodes.Cast<TreeNode>().Select(s => s.Text));
         }
 
+        [Fact]
+        public void ACutNodeIsNotPastedOntoItselfOrIntoItsSubtree()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, GmdBytes.Sample());
+            var tree = new FileTreeView { File = new GmdFile(path) };
+            var settings = tree.Nodes[0].Nodes[0];
+            var inner = settings.Nodes.Cast<TreeNode>().Single(s => s.Text == "Inner");
+
+            tree.SelectedNode = settings;
+            Key(tree, Keys.Control | Keys.X);
+            Key(tree, Keys.Control | Keys.V);
+            tree.SelectedNode = inner;
+            Key(tree, Keys.Control | Keys.V);
+
+            Assert.Equal(new[] { "Settings", "Items", "[Version]   3" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(s => s.Text));
+            Assert.Equal(new[] { "[Depth]   2" }, inner.Nodes.Cast<TreeNode>().Select(s => s.Text));
+        }
+
         static T Field<T>(object owner, string name) { return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner); }
 
         /// <summary>

@@ -56,6 +56,12 @@ namespace UPB3.ExternalEditor.Gmd.UI
                 // Cut and copy are never both set, so this picks whichever is pending.
                 var item = _copySrc ?? _cutSrc;
                 var dest = SelectedNode as NodeBase;
+                // A cut node is not pasted onto itself or into its own subtree, as a drop there is
+                // refused.
+                if (dest == _cutSrc || dest.IsDescendantOf(_cutSrc))
+                {
+                    return;
+                }
                 // Unnamed nodes, such as array elements, skip the duplicate-name check, since
                 // several may sit under one parent.
                 if (!item.Node.NodeName.IsNullOrEmpty())
@@ -417,8 +423,9 @@ namespace UPB3.ExternalEditor.Gmd.UI
             }
             ctxAdd.Enabled = obj.CanAddElement;
             ctxRename.Enabled = obj.CanRename;
-            // Paste is enabled only when the pending node is one this target accepts.
-            ctxPaste.Enabled = obj.CanAccept((_cutSrc ?? _copySrc)?.Node);
+            // Paste is enabled only when the pending node is one this target accepts, and not for a
+            // cut node onto itself or into its own subtree.
+            ctxPaste.Enabled = obj.CanAccept((_cutSrc ?? _copySrc)?.Node) && obj != _cutSrc && !obj.IsDescendantOf(_cutSrc);
             ctxCut.Enabled = obj.CanRemove;
             ctxRemove.Enabled = obj.CanRemove;
         }
