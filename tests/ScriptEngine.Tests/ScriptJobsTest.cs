@@ -67,6 +67,26 @@ namespace ScriptEngine.Tests
             Assert.Equal(App.ZipContent(changed), App.ZipContent(target));
         }
 
+        [Fact]
+        public void GeneratedScriptAddsFileInNewFolder()
+        {
+            var folder = App.MakeFiles("src/newdir/sub/n.txt", "N");
+            var target = Path.Combine(folder, "target.zip");
+            App.MakeZip(target, "a.txt", "A");
+            var package = Env.CreatePackage();
+            package.TempRoot = App.MakeFiles("a.txt", "A");
+            package.SelectPath("a.txt");
+            package.MarkAsOrginal();
+            package.AddDirectory(null, Path.Combine(folder, "src", "newdir"), true, null, false, null, null);
+            var script = Path.Combine(App.MakeFiles(), "gen.txt");
+            new CodeGenerator(package) { IncludeNew = true, OptCopyLocal = true, AutoSave = true, SavePath = script }.Generate();
+
+            File.WriteAllText(script, Regex.Replace(File.ReadAllText(script), "^Open$", "Open \"" + target + "\"", RegexOptions.Multiline));
+            App.Run(script);
+
+            Assert.Equal(new[] { "a.txt=A", "newdir/sub/n.txt=N" }, App.ZipContent(target));
+        }
+
         [Theory]
         [InlineData("", "Open", 1)]
         [InlineData("IncludeNew", "Open|AddFile \"\"", 1)]

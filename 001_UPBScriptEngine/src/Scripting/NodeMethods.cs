@@ -101,9 +101,9 @@ namespace UPB.ScriptEngine.Scripting
                 return;
             }
 
-            // An unknown path gives a null parent, and the file is passed on with it.
-            IPackageEntry parent = Package.GetNodeByPath(path);
-            UiInvoke(() => Package.AddFile(parent, file, () => true));
+            // Selecting the file's own path creates the folders the package does not have yet;
+            // AddFile reduces that entry to its folder and fills it.
+            UiInvoke(() => Package.AddFile(Package.GetNodeByPath(path) ?? Package.SelectPath(path + "\\" + Path.GetFileName(file)), file, () => true));
         }
 
         [Action("addfolder")]
@@ -128,6 +128,15 @@ namespace UPB.ScriptEngine.Scripting
             }
 
             IPackageEntry parent = Package.GetNodeByPath(path);
+            if (parent == null && !path.IsNullOrEmpty())
+            {
+                // A folder the package does not have yet is given as a folder entry outside the
+                // tree: AddDirectory reads only its path, and creates the missing folders as it
+                // adds the files.
+                parent = Package.CreateEntry();
+                parent.FileName = path;
+                parent.IsDirectory = true;
+            }
 
             UiInvoke(() => Package.AddDirectory(parent, file, true, null, false, null, null));
         }
