@@ -87,6 +87,17 @@ namespace ScriptEngine.Tests
             Assert.Equal(new[] { "a.txt=A", "newdir/sub/n.txt=N" }, App.ZipContent(target));
         }
 
+        [Fact]
+        public void ExportAllWithoutFolderWritesIntoScriptFolder()
+        {
+            var folder = App.MakeFiles();
+            App.MakeZip(Path.Combine(folder, "pkg.zip"), "a.txt", "AAA");
+
+            App.Run(folder, "Open \"pkg.zip\"|ExportAll|Close");
+
+            Assert.Equal("AAA", File.ReadAllText(Path.Combine(folder, "pkg", "a.txt")));
+        }
+
         [Theory]
         [InlineData("", "Open", 1)]
         [InlineData("IncludeNew", "Open|AddFile \"\"", 1)]

@@ -203,7 +203,7 @@ namespace UPB.ScriptEngine.Scripting
 
             // Everything is exported into a subfolder named after the package, inside the given
             // folder or the script folder.
-            string target = Path.Combine(GetRelativeFileLocation(GetParam(0)), Package.FileName);
+            string target = Path.Combine(GetRelativeFileLocation(GetParam(0)).DefaultForEmpty(Engine.WorkingScriptLocation), Package.FileName);
 
             Directory.CreateDirectory(target);
             Explorer.ShellCopy(MainForm.InstanceForm.Handle, Package.TempRoot + "\\*", target, "");
