@@ -376,7 +376,7 @@ namespace UniversalPackageBuilder3
             if (node != null)
             {
                 node.Text = e.Package.FileName;
-                if (node.IsSelected)
+                if (this.CurrentPackage == e.Package)
                     this.packageInfo.UpdatePreview(e.Package, node);
             }
             Logger.LogSuccess("已保存 “{0}”", Path.GetFileName(save.Value));
