@@ -120,12 +120,17 @@ namespace Gmd.Tests
             typeof(FileTreeView).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { new Message(), keys });
         }
 
-        [Fact]
-        public void ShortcutKeysPasteOnlyWhereTheTargetTakesTheKind()
+        static FileTreeView SampleTree()
         {
             var path = Path.GetTempFileName();
             File.WriteAllBytes(path, GmdBytes.Sample());
-            var tree = new FileTreeView { File = new GmdFile(path) };
+            return new FileTreeView { File = new GmdFile(path) };
+        }
+
+        [Fact]
+        public void ShortcutKeysPasteOnlyWhereTheTargetTakesTheKind()
+        {
+            var tree = SampleTree();
             var settings = tree.Nodes[0].Nodes[0];
             var inner = settings.Nodes.Cast<TreeNode>().Single(s => s.Text == "Inner");
             var width = settings.Nodes[3];
@@ -144,9 +149,7 @@ namespace Gmd.Tests
         [Fact]
         public void ACutNodeIsNotPastedOntoItselfOrIntoItsSubtree()
         {
-            var path = Path.GetTempFileName();
-            File.WriteAllBytes(path, GmdBytes.Sample());
-            var tree = new FileTreeView { File = new GmdFile(path) };
+            var tree = SampleTree();
             var settings = tree.Nodes[0].Nodes[0];
             var inner = settings.Nodes.Cast<TreeNode>().Single(s => s.Text == "Inner");
 
