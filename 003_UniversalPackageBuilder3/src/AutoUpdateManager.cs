@@ -29,7 +29,7 @@ namespace UniversalPackageBuilder3
                 this._cfg.LastUpdateTime = new DateTime?(DateTime.Now);
                 MainForm.InstanceForm.BeginOperation(-1, "正在联网检查更新...");
                 MainForm.Logger.LogStartInformation("正在联网检查更新...", new object[0]);
-                Updater.CheckUpdateSimple("http://www.bellavex.net/service/update2/42/31/{0}", "update_c.xml");
+                Updater.CheckUpdateSimple("https://www.bellavex.net/service/update2/42/31/{0}", "update_c.xml");
             }
         }
 
