@@ -98,6 +98,18 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void OnlyChildIsMarkedRemovedAndFolderReplaceStaysInTheFolder()
+        {
+            var package = Loaded();
+            package.GetNodeByPath(@"d\y.txt").MarkRemove();
+            Assert.Equal(NodeStatus.Deleted, package.GetNodeByPath("d").Status);
+
+            package.GetNodeByPath("d").ReplaceWith(App.MakeFiles("y.txt", "Y"), false);
+            Assert.Null(package.GetNodeByPath("y.txt"));
+            Assert.Equal("Y", File.ReadAllText(Path.Combine(package.TempRoot, "d", "y.txt")));
+        }
+
+        [Fact]
         public void SelectPathCreatesFoldersAndGetNodeByPathOnlyFinds()
         {
             var package = Env.CreatePackage();

@@ -457,12 +457,12 @@ namespace UniversalPackageBuilder3.Processor
                 if (deleteBeforeReplace)
                     SubList.ToArray().ForEach(s => s.Remove());
                 // Each source file is mapped to a relative path, e.g. source "C:\in" and file
-                // "C:\in\img\a.png" give "img\a.png". The trim strips the leading separator
-                // whether or not the source path ended with one.
+                // "C:\in\img\a.png" give "img\a.png", which is placed under this folder. The trim
+                // strips the leading separator whether or not the source path ended with one.
                 foreach (var file in Directory.GetFiles(path, "*.*", SearchOption.AllDirectories))
                 {
                     var filePath = file.Remove(0, path.Length).Replace(Path.DirectorySeparatorChar, '\\').Trim('\\');
-                    var entry = Package.SelectPath(filePath);
+                    var entry = Package.SelectPath(FullPath + "\\" + filePath);
                     entry.ReplaceWith(file, deleteBeforeReplace);
                 }
                 OnNodeReplaced(new NodeEventArgs(this, Parent));
@@ -590,7 +590,7 @@ namespace UniversalPackageBuilder3.Processor
         public void MarkRemove()
         {
             // Children are marked first, so the refresh below sees all of them as Deleted.
-            _list.Keys.ForEach(s => s.MarkRemove());
+            List.Keys.ForEach(s => s.MarkRemove());
             _markRemoved = true;
             RefreshNodeStauts();
         }
