@@ -30,7 +30,8 @@ namespace Core.Tests
         [InlineData("RdbFileHandler", "rdb")]
         public void NewEditSaveAndReopenKeepsTreeAndBytes(string handler, string ext)
         {
-            var path = MakePackage(handler, ext, "a.txt", "A", "dir/sub/b.txt", "B", "dir/中文.txt", "C", "old.txt", "O");
+            var longName = new string('l', 130) + ".txt";
+            var path = MakePackage(handler, ext, "a.txt", "A", "dir/sub/b.txt", "B", "dir/中文.txt", "C", "old.txt", "O", "dir/" + longName, "L");
             var package = App.Open(path);
             Assert.Equal("B", File.ReadAllText(package.GetNodeByPath(@"dir\sub\b.txt").CurrentFilePath));
 
@@ -46,7 +47,7 @@ namespace Core.Tests
 
             package = App.Open(path);
             var names = package.GetNodesList().Select(s => s.FullPath).OrderBy(s => s).ToArray();
-            Assert.Equal(new[] { "a.txt", @"dir\new.txt", @"dir\sub\b.txt", @"dir\中文.txt" }, names);
+            Assert.Equal(new[] { "a.txt", @"dir\" + longName, @"dir\new.txt", @"dir\sub\b.txt", @"dir\中文.txt" }, names);
             Assert.Equal("Z", File.ReadAllText(package.GetNodeByPath("a.txt").CurrentFilePath));
             Assert.Equal("N", File.ReadAllText(package.GetNodeByPath(@"dir\new.txt").CurrentFilePath));
             Assert.Equal(NodeType.FolderNode, App.Ui(() => App.Form.FileList.FindNode(package, @"dir\sub").NodeType));

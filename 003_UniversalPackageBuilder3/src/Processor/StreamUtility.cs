@@ -27,9 +27,9 @@ namespace UniversalPackageBuilder3.Processor
         /// <returns>一个文件名</returns>
         public static string ReadString(this Stream fs, int length)
         {
-            // Only 1 to 256 bytes, at most 128 characters, are accepted. Out of range returns an
+            // A length that is not positive or that runs past the end of the stream returns an
             // empty string without reading. A short read also returns an empty string.
-            if (length <= 0 || length > 256)
+            if (length <= 0 || !IsLengthAvailable(fs, length))
                 return String.Empty;
             var nameBuffer = new byte[length];
             if (fs.Read(nameBuffer, 0, nameBuffer.Length) != nameBuffer.Length)
@@ -88,8 +88,7 @@ namespace UniversalPackageBuilder3.Processor
             var valueBuffer = Encoding.Unicode.GetBytes(value);
             var length = valueBuffer.Length;
             // value.Length counts UTF-16 units, which is half the byte count, so this matches the
-            // reader. For example, "ab" writes 2 and then 4 bytes. Names over 128 characters read
-            // back as empty.
+            // reader. For example, "ab" writes 2 and then 4 bytes.
             fs.Write(BitConverter.GetBytes(value.Length), 0, 4);
             fs.Write(valueBuffer, 0, length);
         }
