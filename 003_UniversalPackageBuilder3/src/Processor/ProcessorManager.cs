@@ -39,13 +39,13 @@ namespace UniversalPackageBuilder3.Processor
                 .SelectMany(GetTypes)
                 .Where(s => !s.IsAbstract)
                 .ToArray();
-            _fileHandlers = types.FilterType<IFileHandler>().Select(CreateInstance<IFileHandler>).ToArray();
-            _previewHandlers = types.FilterType<IPreviewHandler>().Select(CreateInstance<IPreviewHandler>).ToArray();
-            _plugins = types.FilterType<IPlugin>().Select(CreateInstance<IPlugin>).ToArray();
-            _shells = types.FilterType<IShell>().Select(CreateInstance<IShell>).ToArray();
+            _fileHandlers = types.FilterType<IFileHandler>().Select(CreateInstance<IFileHandler>).Where(s => s != null).ToArray();
+            _previewHandlers = types.FilterType<IPreviewHandler>().Select(CreateInstance<IPreviewHandler>).Where(s => s != null).ToArray();
+            _plugins = types.FilterType<IPlugin>().Select(CreateInstance<IPlugin>).Where(s => s != null).ToArray();
+            _shells = types.FilterType<IShell>().Select(CreateInstance<IShell>).Where(s => s != null).ToArray();
 
             //每次都创建文件加载器必须等到初始化所有 Handler 之后再创建
-            types.FilterType<IFileLoader>().Select(CreateInstance<IFileLoader>).ForEach(FileLoaderManager.Register);
+            types.FilterType<IFileLoader>().Select(CreateInstance<IFileLoader>).Where(s => s != null).ForEach(FileLoaderManager.Register);
             AllTypes = types;
 
             // The router is bound last, after every handler and loader exists.
@@ -54,7 +54,7 @@ namespace UniversalPackageBuilder3.Processor
 
         /// <summary>
         /// Returns null rather than throwing, so one failing add-in does not stop the others from
-        /// loading.
+        /// loading; Initialize leaves the nulls out.
         /// </summary>
         private static T CreateInstance<T>(Type type) where T : class
         {

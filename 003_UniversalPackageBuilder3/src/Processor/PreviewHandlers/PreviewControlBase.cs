@@ -116,7 +116,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
                 if (entry == null)
                     return null;
                 if (!entry.IsDirectory)
-                    return Path.GetDirectoryName(entry.LocalFilePath);
+                    return Path.GetDirectoryName(entry.CurrentFilePath);
                 return entry.CurrentFilePath;
             }
         }
