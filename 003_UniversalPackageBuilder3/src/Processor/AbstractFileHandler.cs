@@ -414,9 +414,11 @@ namespace UniversalPackageBuilder3.Processor
         protected byte[] ReadBuffer(Stream stream, int length)
         {
             byte[] bytes = new byte[length];
-            // A single Read must return exactly length bytes. Any short read throws, even when
-            // more data would arrive on a later Read.
-            if (stream.Read(bytes, 0, bytes.Length) != length)
+            // Reads until length bytes have arrived; the end of the stream before that throws.
+            int read = 0, count;
+            while (read < length && (count = stream.Read(bytes, read, length - read)) > 0)
+                read += count;
+            if (read != length)
                 throw new UnexceptStreamEndException();
             return bytes;
         }

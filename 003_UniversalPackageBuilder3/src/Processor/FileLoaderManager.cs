@@ -43,8 +43,7 @@ namespace UniversalPackageBuilder3.Processor
         public static void Register(IFileLoader loader)
         {
             // A loader with no filter goes under the empty key and is tried for every file, after
-            // the extension-specific loaders.
-            AllFileLoaders.Add(loader);
+            // the extension-specific loaders. It is listed once its map inserts have succeeded.
             var ext = loader.FileTypeFilter;
             if (ext.IsEmpty())
             {
@@ -60,6 +59,7 @@ namespace UniversalPackageBuilder3.Processor
                     LoaderMap.GetValue(s, (_) => new SortedList<IFileLoader, object>())
                         .Add(loader, null));
             }
+            AllFileLoaders.Add(loader);
         }
 
         /// <summary>

@@ -73,7 +73,8 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             {
                  if (path.EndsWith(".ico", StringComparison.OrdinalIgnoreCase))
                 {
-                    img = Icon.ExtractAssociatedIcon(path).ToBitmap();
+                    using (Icon icon = Icon.ExtractAssociatedIcon(path))
+                        img = icon.ToBitmap();
                 }
                 else
                 {

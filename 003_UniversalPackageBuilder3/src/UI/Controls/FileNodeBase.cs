@@ -37,7 +37,9 @@ namespace UniversalPackageBuilder3.UI.Controls
                 if (value == _packageEntry) return;
                 if (_packageEntry != null) _packageEntry.StatusChanged -= new EventHandler(value_StatusChanged);
                 _packageEntry = value;
-                if (value != null) value.StatusChanged += new EventHandler(value_StatusChanged);
+                if (value == null) return;
+                value.StatusChanged += new EventHandler(value_StatusChanged);
+                this.RefreshStyle();
             }
         }
 
