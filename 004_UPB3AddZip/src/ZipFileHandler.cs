@@ -83,7 +83,7 @@ namespace UPB3.Add.Zip
                 {
                     byte[] b = new byte[pack.Size];
                     Directory.CreateDirectory(Path.GetDirectoryName(targetFileName));
-                    sr.Read(b, 0, b.Length);
+                    ICSharpCode.SharpZipLib.Core.StreamUtils.ReadFully(sr, b);
                     DataEventArgs dataE = new DataEventArgs(args.Package, pack, b);
                     this.OnDataLoad(dataE);
                     if (dataE.IsCanceled) { continue; }
