@@ -31,6 +31,11 @@ namespace UniversalPackageBuilder.Addin.Rdb
 
         private void btnOk_Click(object sender, EventArgs e)
         {
+            if (string.IsNullOrWhiteSpace(txtPath.Text))
+            {
+                Information("请选择导出的目录！");
+                return;
+            }
             var n = DoExport(txtPath.Text);
             Information(string.Format("已经成功导出了 {0} 个文件。", n));
             Close();

@@ -96,6 +96,25 @@ namespace Rdb.Tests
             });
         }
 
+        [Fact]
+        public void ExportWithoutTargetFolderAsksForOneAndStaysOpen()
+        {
+            App.Run(() =>
+            {
+                var package = App.Open(App.MakeRdb(Path.Combine(App.NewFolder(), "p.rdb"), "img/a.gft", App.Gft(App.Image(ImageFormat.Png, 4, 4))));
+                App.Form.SwitchNode(package, package.GetNodeByPath("img"));
+                using (var answer = App.Answer(s => false))
+                using (var dialog = new ExportGftFile())
+                {
+                    dialog.Show();
+                    App.Call(dialog, "btnOk_Click", dialog, EventArgs.Empty);
+                    Assert.Equal(1, answer.Closed);
+                    Assert.True(dialog.Visible);
+                }
+                App.Form.FileList.ClosePackage(package);
+            });
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
