@@ -107,7 +107,8 @@ namespace UniversalPackageBuilder.Addin.Rdb
         /// <returns></returns>
         internal static string GuessFileExtension(byte[] buffer)
         {
-            return Encoding.Default.GetString(buffer, 0, 2) == "BM" ? "bmp" : "png";
+            // 不足两个字节的数据不可能是BMP，按PNG处理
+            return buffer.Length >= 2 && Encoding.Default.GetString(buffer, 0, 2) == "BM" ? "bmp" : "png";
         }
     }
 }
