@@ -78,9 +78,12 @@ namespace UniversalPackageBuilder.Addin.Rdb
         /// </summary>
         private void UpdatePreview()
         {
+            // 换下的图片在换图后释放（资源图片每次取用都是新的副本，同样可以释放）
+            Image oldImage = pbPreview.Image;
             if (_nodeBase == null || _nodeBase.PackageEntry == null || !_nodeBase.PackageEntry.FileName.EndsWith(".gft", StringComparison.OrdinalIgnoreCase))
             {
                 pbPreview.Image = Resources.NoneImage;
+                oldImage.Dispose();
                 tsSaveAs.Enabled = false;
                 tslInfo.Text = "";
                 return;
@@ -91,6 +94,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
             tsSaveAs.Enabled = image != null;
 
             pbPreview.Image = image ?? Resources.PreviewError;
+            oldImage.Dispose();
 
             if (image == null)
             {
@@ -136,6 +140,12 @@ namespace UniversalPackageBuilder.Addin.Rdb
 
         private void ReplaceWithNewFile(string newFilePath)
         {
+            // 未在预览GFT文件（尚未预览过、选中的是文件夹或其它文件）时没有可替换的文件
+            if (_nodeBase == null || _nodeBase.PackageEntry == null || !_nodeBase.PackageEntry.FileName.EndsWith(".gft", StringComparison.OrdinalIgnoreCase))
+            {
+                Information("没有可替换的GFT文件。");
+                return;
+            }
             if (!Question("确定要使用指定文件替换吗？", true))
             {
                 return;
