@@ -198,13 +198,20 @@ namespace UPB.ScriptEngine
 
                 if (OptCopyLocal)
                 {
-                    // Backslashes in the name become underscores so the copy sits flat in the
-                    // script folder; File.Copy throws if that name already exists there, ending
-                    // generation.
-                    File.Copy(node.CurrentFilePath, Path.Combine(SaveDirectory, node.FileName.Replace("\\", "_")));
-                    // The second argument is a bare file name, resolved later against the script's
-                    // working folder when the script runs.
-                    sb.AppendLine("AddFile \"" + EscapePath(target) + "\" \"" + node.FileName.Replace("\\", "_") + "\"");
+                    // The copy keeps the entry's folders below the script folder, so entries with
+                    // the same name in different folders don't clash and the copy keeps the name
+                    // that AddFile gives the entry; a copy left there by an earlier generation is
+                    // overwritten, and a file that already is the copy is left as it is.
+                    string copyPath = node.FullPath.Replace('\\', Path.DirectorySeparatorChar);
+                    FileInfo copy = new FileInfo(Path.Combine(SaveDirectory, copyPath));
+                    copy.Directory.Create();
+                    if (!string.Equals(Path.GetFullPath(node.CurrentFilePath), copy.FullName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        File.Copy(node.CurrentFilePath, copy.FullName, true);
+                    }
+                    // The second argument is that path relative to the script, resolved against the
+                    // script's working folder when the script runs.
+                    sb.AppendLine("AddFile \"" + EscapePath(target) + "\" \"" + EscapePath(copyPath) + "\"");
                 }
                 else
                 {
@@ -239,8 +246,14 @@ namespace UPB.ScriptEngine
                 if (OptCopyLocal)
                 {
                     // Flattens the full package path, for example "a\b.txt" becomes "a_b.txt", so
-                    // entries with the same name in different folders don't clash.
-                    File.Copy(node.CurrentFilePath, Path.Combine(SaveDirectory, node.FullPath.Replace("\\", "_")));
+                    // entries with the same name in different folders don't clash; a copy left by
+                    // an earlier generation is overwritten, and a file that already is the copy is
+                    // left as it is.
+                    string copy = Path.GetFullPath(Path.Combine(SaveDirectory, node.FullPath.Replace("\\", "_")));
+                    if (!string.Equals(Path.GetFullPath(node.CurrentFilePath), copy, StringComparison.OrdinalIgnoreCase))
+                    {
+                        File.Copy(node.CurrentFilePath, copy, true);
+                    }
                     sb.AppendLine("Replace \"" + EscapePath(node.FullPath) + "\" \"" + node.FullPath.Replace("\\", "_") + "\"");
                 }
                 else

@@ -88,6 +88,34 @@ namespace ScriptEngine.Tests
         }
 
         [Fact]
+        public void GeneratedScriptAddsSameNamedFilesAndCanBeGeneratedAgain()
+        {
+            // The script goes into the folder that already holds x\n.txt where its copy belongs.
+            var folder = App.MakeFiles("x/n.txt", "NX", "src/n.txt", "NY", "src/a2.txt", "A2", "src/k.txt", "K2");
+            var target = Path.Combine(folder, "target.zip");
+            App.MakeZip(target, "a.txt", "A", "x/k.txt", "K", "y/k.txt", "K");
+            var package = Env.CreatePackage();
+            package.TempRoot = App.MakeFiles("a.txt", "A", "x/k.txt", "K", "y/k.txt", "K");
+            new[] { "a.txt", @"x\k.txt", @"y\k.txt" }.ToList().ForEach(s => package.SelectPath(s));
+            package.MarkAsOrginal();
+            package.AddFile(package.GetNodeByPath("x"), Path.Combine(folder, "x", "n.txt"), null);
+            package.AddFile(package.GetNodeByPath("y"), Path.Combine(folder, "src", "n.txt"), null);
+            package.GetNodeByPath("a.txt").ReplacedFilePath = Path.Combine(folder, "src", "a2.txt");
+            package.GetNodeByPath(@"x\k.txt").ReplacedFilePath = Path.Combine(folder, "src", "k.txt");
+            var generator = new CodeGenerator(package) { IncludeNew = true, IncludeMod = true, OptCopyLocal = true, AutoSave = true, SavePath = Path.Combine(folder, "gen.txt") };
+            generator.Generate();
+            // Generated again into the same folder after the copy of a.txt there was edited and taken.
+            File.WriteAllText(Path.Combine(folder, "a.txt"), "A3");
+            package.GetNodeByPath("a.txt").ReplacedFilePath = Path.Combine(folder, "a.txt");
+            generator.Generate();
+
+            File.WriteAllText(generator.SavePath, Regex.Replace(File.ReadAllText(generator.SavePath), "^Open$", "Open \"" + target + "\"", RegexOptions.Multiline));
+            App.Run(generator.SavePath);
+
+            Assert.Equal(new[] { "a.txt=A3", "x/k.txt=K2", "x/n.txt=NX", "y/k.txt=K", "y/n.txt=NY" }, App.ZipContent(target));
+        }
+
+        [Fact]
         public void ExportAllWithoutFolderWritesIntoScriptFolder()
         {
             var folder = App.MakeFiles();
