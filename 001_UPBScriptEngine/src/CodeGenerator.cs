@@ -114,8 +114,8 @@ namespace UPB.ScriptEngine
             }
             // This description line is written even when comments are off, so a null Desc still
             // yields a lone "# " line that the engine skips as a comment; each further line of a
-            // multi-line description is commented too.
-            sb.AppendLine("# " + (Desc ?? "").Replace("\n", "\n# "));
+            // multi-line description is commented too, a lone "\r" being a line break as well.
+            sb.AppendLine("# " + (Desc ?? "").Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", "\n# "));
             if (OptComment)
             {
                 sb.AppendLine("# --------------------------------------------------");

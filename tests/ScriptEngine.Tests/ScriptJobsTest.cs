@@ -126,6 +126,15 @@ namespace ScriptEngine.Tests
             Assert.Equal("AAA", File.ReadAllText(Path.Combine(folder, "pkg", "a.txt")));
         }
 
+        [Fact]
+        public void GeneratedDescriptionIsCommentedOnEveryLine()
+        {
+            var generator = new CodeGenerator(Env.CreatePackage()) { Desc = "一\r二\r\n三\n四", SavePath = Path.Combine(App.MakeFiles(), "s.txt") };
+            generator.Generate();
+
+            Assert.Equal(new[] { "# 一", "# 二", "# 三", "# 四", "Open" }, File.ReadAllLines(generator.SavePath));
+        }
+
         [Theory]
         [InlineData("", "Open", 1)]
         [InlineData("IncludeNew", "Open|AddFile \"\"", 1)]
