@@ -75,9 +75,10 @@ namespace UPB3.ExternalEditor.Gmd
 		{
 			get
 			{
-				// Tag byte, name, a 4-byte length, then the element bodies.
+				// Tag byte, name (an unnamed array still takes the name's 2-byte length), a 4-byte
+				// length, then the element bodies.
 				return 1//标签类型
-					+ NodeNameBytesLength + 4
+					+ (NodeName.IsNullOrEmpty() ? 2 : NodeNameBytesLength) + 4
 					+ Nodes.Sum(s => s.DataBytesLength);
 			}
 		}
@@ -107,14 +108,11 @@ namespace UPB3.ExternalEditor.Gmd
 			if (writeTagHeader)
 			{
 				stream.WriteByte(12);
-				if (!string.IsNullOrEmpty(NodeName))
-				{
-					// The name and length are written only for a named array, so an unnamed
-					// array's header is the single tag byte.
-					stream.Write(Utility.EncryptString(NodeName));
-					// The length counts the element bodies only, not the tag or name.
-					stream.Write(this.Nodes.Sum(s => s.DataBytesLength));
-				}
+				// The name and length are always written, as the reader always reads them; an
+				// unnamed array gets an empty name, which reads back as "<>".
+				stream.Write(Utility.EncryptString(NodeName ?? string.Empty));
+				// The length counts the element bodies only, not the tag or name.
+				stream.Write(this.Nodes.Sum(s => s.DataBytesLength));
 			}
 			foreach (var node in Nodes)
 			{

@@ -204,5 +204,30 @@ namespace Gmd.Tests
                 Assert.Equal(hex, Hex(dialog.Buffer, " "));
             }
         }
+
+        static GmdNodeBase Reload(GmdFile file)
+        {
+            var stream = new MemoryStream();
+            file.Save(stream);
+            stream.Position = 0;
+            var loaded = new GmdFile();
+            loaded.LoadFromStream(stream);
+            return loaded.Root;
+        }
+
+        [Fact]
+        public void AnUnnamedArrayInsideANodeIsWrittenAsItsLengthSays()
+        {
+            var element = new GmdArrayElement();
+            element.AddNode(new GmdNode());
+            var array = new GmdArray();
+            array.AddNode(element);
+            var root = new GmdNode();
+            root.AddNode(array);
+            root.AddNode(new GmdAttribute("A", GmdNodeType.Int, 5));
+
+            Assert.Equal(array.DataBytesLength, array.DataBytes.Length);
+            Assert.Equal(new[] { "<>", "A" }, ((GmdNode)Reload(new GmdFile { Root = root })).Nodes.Select(s => s.NodeName));
+        }
     }
 }
