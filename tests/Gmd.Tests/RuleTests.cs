@@ -229,5 +229,20 @@ namespace Gmd.Tests
             Assert.Equal(array.DataBytesLength, array.DataBytes.Length);
             Assert.Equal(new[] { "<>", "A" }, ((GmdNode)Reload(new GmdFile { Root = root })).Nodes.Select(s => s.NodeName));
         }
+
+        [Fact]
+        public void TheFileRootEntryTakesWhatTheFilesRootItemTakes()
+        {
+            var tree = SampleTree();
+            var root = (NodeBase)tree.Nodes[0];
+            var alpha = ((NodeBase)root.Nodes[0].Nodes[1]).Copy();
+
+            Assert.False(root.CanAccept(new GmdArrayElement()));
+            Assert.True(root.CanAccept(alpha));
+            root.AcceptAdd(alpha);
+
+            Assert.Equal(new[] { "Settings", "Items", "Version", "Alpha" }, ((GmdNode)Reload(tree.File)).Nodes.Select(s => s.NodeName));
+            Assert.True(new NodeBase(new GmdFile { Root = new GmdArray() }, null).CanAccept(new GmdArrayElement()));
+        }
     }
 }

@@ -158,20 +158,22 @@ namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
         public bool CanAccept(GmdNodeBase node)
         {
             if (node == null) return false;
+            // The root entry has a null Node, so it takes what the file's root item takes.
+            var target = Node ?? File.Root;
 
             // Elements may only go under an array, nameless nodes only under an element, and
             // everything else only under a named or nameless node. This must match the casts in
             // AcceptAdd, which assumes CanAccept was checked first.
             if (node is GmdArrayElement)
-                return Node is GmdArray;
+                return target is GmdArray;
             if (node is GmdNode && (node.NodeName.IsNullOrEmpty()))
             {
                 //如果是数组节点（没有NodeName）只能添加到GmdArrayElement里
-                return Node is GmdArrayElement;
+                return target is GmdArrayElement;
             }
 
             //其它节点只能添加到GmdNode里
-            return Node is GmdNode;
+            return target is GmdNode;
         }
 
         /// <summary>
@@ -181,17 +183,19 @@ namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
         /// <returns></returns>
         public NodeBase AcceptAdd(GmdNodeBase node)
         {
-            if (Node is GmdNode)
-                (Node as GmdNode).AddNode(node);
-            else if (Node is GmdArrayElement)
-                (Node as GmdArrayElement).AddNode(node);
-            else if (Node is GmdArray)
-                (Node as GmdArray).AddNode((GmdArrayElement)node);
+            // As in CanAccept, the root entry adds to the file's root item.
+            var target = Node ?? File.Root;
+            if (target is GmdNode)
+                (target as GmdNode).AddNode(node);
+            else if (target is GmdArrayElement)
+                (target as GmdArrayElement).AddNode(node);
+            else if (target is GmdArray)
+                (target as GmdArray).AddNode((GmdArrayElement)node);
 
             // Both the parent and the new item are marked so that each tree entry listening to
             // them turns red; the new item's entry is made first, so that it is listening.
             AppendChildren(this, new List<GmdNodeBase> { node });
-            Node.MarkChanged();
+            target.MarkChanged();
             node.MarkChanged();
 
             // AppendChildren adds the new entry at the end, so the last child is the entry just
