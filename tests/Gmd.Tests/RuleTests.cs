@@ -205,6 +205,25 @@ namespace Gmd.Tests
             }
         }
 
+        /// <summary>Hex input shown in the value box when switching to it reads back to the same bytes.</summary>
+        [Theory]
+        [InlineData(4, "41 00")]
+        [InlineData(12, "34 33 33 33 33 33 D3 3F")]
+        [InlineData(13, "64 00 00 00 32 00 00 00")]
+        [InlineData(14, "01 00 00 00 02 00 00 00 03 00 00 00 FC FF FF FF")]
+        public void HexInputSwitchedToTheValueBoxKeepsItsBytes(int typeIndex, string hex)
+        {
+            using (var dialog = new AddGmdNode())
+            {
+                Field<ComboBox>(dialog, "cbType").SelectedIndex = typeIndex;
+                Field<RadioButton>(dialog, "radHex").Checked = true;
+                Field<TextBox>(dialog, "txtHex").Text = hex;
+                Field<RadioButton>(dialog, "radValue").Checked = true;
+
+                Assert.Equal(hex, Hex(dialog.Buffer, " "));
+            }
+        }
+
         static GmdNodeBase Reload(GmdFile file)
         {
             var stream = new MemoryStream();

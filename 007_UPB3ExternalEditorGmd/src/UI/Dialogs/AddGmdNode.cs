@@ -370,7 +370,11 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs
                 MarkError(true);
                 return;
             }
-            txtValue.Text = Value.ToString();
+            // The value box gets text that AssignNodeValue reads back to the same bytes: a char as
+            // its number, a point or padding as its Int32 values, a double in round-trip form.
+            txtValue.Text = Value is char ? ((short)(char)Value).ToString()
+                : Value is Point || Value is Padding ? string.Join(", ", Enumerable.Range(0, Buffer.Length / 4).Select(i => BitConverter.ToInt32(Buffer, i * 4)))
+                : Value is double ? ((double)Value).ToString("R") : Value.ToString();
         }
 
         private void CbType_SelectedIndexChanged(object sender, EventArgs e)
