@@ -158,8 +158,8 @@ namespace UPB3.ExternalEditor.Gmd.UI
                     e.Effect = DragDropEffects.None;
                     return;
                 }
-                // A Ctrl drag is refused when the source cannot be removed.
-                if (e.IsCtrlPressed() && !src.CanRemove)
+                // A drag without Ctrl is a move, so it is refused when the source cannot be removed.
+                if (!e.IsCtrlPressed() && !src.CanRemove)
                 {
                     e.Effect = DragDropEffects.None;
                     return;
@@ -231,7 +231,7 @@ namespace UPB3.ExternalEditor.Gmd.UI
                     return;
                 }
 
-                if (e.IsCtrlPressed() && !src.CanRemove)
+                if (!e.IsCtrlPressed() && !src.CanRemove)
                 {
                     e.Effect = DragDropEffects.None;
                     return;
