@@ -39,7 +39,7 @@ namespace UPB3.ExternalEditor.Gmd
                 }
                 else if (_value is string)
                 {
-                    if (string.Compare(_value.ToString(), value.ToString()) == 0) return;
+                    if (string.CompareOrdinal(_value.ToString(), value.ToString()) == 0) return;
                 }
                 else if (Equals(_value, value)) return;
                 // The first assignment, from the constructor or a later set, initialises the value

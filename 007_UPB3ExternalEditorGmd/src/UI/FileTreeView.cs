@@ -467,26 +467,32 @@ namespace UPB3.ExternalEditor.Gmd.UI
             var dataType = attr.NodeType;
             if (dataType == GmdNodeType.Buffer)
             {
-                var diag = new DataBufferEditor(attr);
-                if (diag.ShowDialog() == DialogResult.OK)
+                using (var diag = new DataBufferEditor(attr))
                 {
-                    attr.Value = diag.Value;
+                    if (diag.ShowDialog() == DialogResult.OK)
+                    {
+                        attr.Value = diag.Value;
+                    }
                 }
             }
             else if (dataType == GmdNodeType.Bool)
             {
-                var diag = new DataBoolEditor(attr);
-                if (diag.ShowDialog() == DialogResult.OK)
+                using (var diag = new DataBoolEditor(attr))
                 {
-                    attr.Value = diag.Value;
+                    if (diag.ShowDialog() == DialogResult.OK)
+                    {
+                        attr.Value = diag.Value;
+                    }
                 }
             }
             else
             {
-                var diag = new DataCommonEditor(attr);
-                if (diag.ShowDialog() == DialogResult.OK)
+                using (var diag = new DataCommonEditor(attr))
                 {
-                    attr.Value = diag.Value;
+                    if (diag.ShowDialog() == DialogResult.OK)
+                    {
+                        attr.Value = diag.Value;
+                    }
                 }
             }
         }
