@@ -149,6 +149,27 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void CtrlDragOfAFileNotOnDiskOverARowIsRefused()
+        {
+            var package = App.Open(MakePackage("ZipFileHandler", "zip", "x.txt", "1"));
+            App.Ui(() =>
+            {
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var tabs = (PreviewTabControl)typeof(MainForm).GetField("previewTab", flags).GetValue(App.Form);
+                var preview = (UniversalPackageBuilder3.Processor.PreviewHandlers.FolderPreview)tabs.SelectedTab.Controls[0];
+                var list = preview.Controls.OfType<System.Windows.Forms.ListView>().Single();
+                var at = list.PointToScreen(new System.Drawing.Point(list.Items[1].Bounds.X + 2, list.Items[1].Bounds.Y + 2));
+                // As the list offers a newly added entry: a path with no file behind it, with Ctrl (key state 8) held.
+                var data = new System.Windows.Forms.DataObject();
+                data.SetFileDropList(new System.Collections.Specialized.StringCollection { Path.Combine(App.NewFolder(), "new.txt") });
+                var e = new System.Windows.Forms.DragEventArgs(data, 8, at.X, at.Y, System.Windows.Forms.DragDropEffects.All, System.Windows.Forms.DragDropEffects.Copy);
+                typeof(System.Windows.Forms.Control).GetMethod("OnDragOver", flags).Invoke(preview, new object[] { e });
+                Assert.Equal(System.Windows.Forms.DragDropEffects.None, e.Effect);
+            });
+            App.Close(package);
+        }
+
+        [Fact]
         public void RestoreBringsBackTheSavedState()
         {
             var package = App.Open(MakePackage("ZipFileHandler", "zip", "x.txt", "1", "y.txt", "2"));

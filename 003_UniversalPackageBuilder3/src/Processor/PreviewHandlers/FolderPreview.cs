@@ -194,7 +194,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             //替换模式
             string[] pathes = (drgevent.Data as DataObject).GetAvailableFileItem(true, true, null).ToArray();
             // Replace mode maps exactly one dragged path onto one entry.
-            if (pathes.Length > 1)
+            if (pathes.Length != 1)
             {
                 drgevent.Effect = DragDropEffects.None;
                 MainForm.InstanceForm.SetStatusText("替换模式只能拖动一个文件或文件夹");
