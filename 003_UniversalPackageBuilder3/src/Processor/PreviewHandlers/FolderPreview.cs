@@ -88,7 +88,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             foreach (IPreviewHandler item in supports)
                 item.SupportExtensions.ForEach(s => imgList.Images.Add(s.ToLower(), item.Icon));
 
-            _supportKeys = supports.SelectMany(s => s.SupportExtensions).ToArray();
+            _supportKeys = supports.SelectMany(s => s.SupportExtensions).Select(s => s.ToLower()).ToArray();
 
             fileList.ItemDrag += fileList_ItemDrag;
 
@@ -175,7 +175,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             if (!node.ContainsFileDropList())
                 return;
             // Without Ctrl a drop adds items. With Ctrl it replaces the entry under the cursor.
-            drgevent.Effect = drgevent.IsCtrlPressed() ? DragDropEffects.Copy : DragDropEffects.Link;
+            drgevent.Effect = drgevent.IsCtrlPressed() ? DragDropEffects.Link : DragDropEffects.Copy;
             _isInDrag = true;
         }
 
@@ -425,7 +425,8 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
 
             //先把新添加的项目加入进去。
             var list = nodes.Except(packageEntries);
-            int index = fileList.Items.Count;
+            //“返回上层”一行不计入序号
+            int index = fileList.Items.Count - 1;
             list.ForEach(s => fileList.Items.Add(AddNodeToList(s, ref index)));
             packageEntries.Except(nodes).ForEach(s =>
                                 {
