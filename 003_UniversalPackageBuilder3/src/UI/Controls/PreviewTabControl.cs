@@ -30,8 +30,11 @@ namespace UniversalPackageBuilder3.UI.Controls
         /// <remarks>不建议使用的方法</remarks>
         public void ClearPreview()
         {
-            // Only removes the tabs; GetPreviewHandler creates new ones as needed.
+            // Removes the tabs and releases them with their preview controls; GetPreviewHandler
+            // creates new ones as needed.
+            var pages = this.TabPages.Cast<TabPage>().ToArray();
             this.TabPages.Clear();
+            pages.ForEach(s => s.Dispose());
         }
         /// <summary>
         /// 获取指定节点的预览窗体
@@ -86,7 +89,7 @@ namespace UniversalPackageBuilder3.UI.Controls
                 tabPage = new TabPage(reaHandler.Name)
                 {
                     ImageKey = reaHandler.GetType().FullName,
-                    ImageIndex = ImageList.Images.Count - 1
+                    ImageIndex = ImageList.Images.IndexOfKey(reaHandler.GetType().FullName)
                 };
                 // The tab is filled with a new preview control docked to fill it before it is
                 // added, since adding the first tab already selects it.
