@@ -213,20 +213,19 @@ namespace UniversalPackageBuilder3.UI.Controls
                 MainForm.Logger.LogTip("检测到多种支持类型，请选择");
                 // Several handlers accepted the file, so the user picks one. Cancelling returns
                 // false and nothing is loaded.
-                using (var selector = new MultiFileHandlerFound { Handlers = ret })
+                var selector = new MultiFileHandlerFound { Handlers = ret };
+                using (selector)
+                if (selector.ShowDialog() == DialogResult.OK)
                 {
-                    if (selector.ShowDialog() == DialogResult.OK)
-                    {
-                        MainForm.Logger.LogInformation("已选择文件 “{0}” 的文件类型：{1}", Path.GetFileName(path), selector.SelectedHandler.Name);
+                    MainForm.Logger.LogInformation("已选择文件 “{0}” 的文件类型：{1}", Path.GetFileName(path), selector.SelectedHandler.Name);
 
-                        MainForm.Logger.LogStartInformation("正在打开文件 “{0}”", Path.GetFileName(path));
-                        selector.SelectedHandler.LoadPackage(path, Env.OpenFileRead(path));
-                        return true;
-                    }
-                    else
-                    {
-                        return false;
-                    }
+                    MainForm.Logger.LogStartInformation("正在打开文件 “{0}”", Path.GetFileName(path));
+                    selector.SelectedHandler.LoadPackage(path, Env.OpenFileRead(path));
+                    return true;
+                }
+                else
+                {
+                    return false;
                 }
 
             }
