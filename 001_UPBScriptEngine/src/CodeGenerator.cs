@@ -200,15 +200,11 @@ namespace UPB.ScriptEngine
                 {
                     // The copy keeps the entry's folders below the script folder, so entries with
                     // the same name in different folders don't clash and the copy keeps the name
-                    // that AddFile gives the entry; a copy left there by an earlier generation is
-                    // overwritten, and a file that already is the copy is left as it is.
+                    // that AddFile gives the entry.
                     string copyPath = node.FullPath.Replace('\\', Path.DirectorySeparatorChar);
                     FileInfo copy = new FileInfo(Path.Combine(SaveDirectory, copyPath));
                     copy.Directory.Create();
-                    if (!string.Equals(Path.GetFullPath(node.CurrentFilePath), copy.FullName, StringComparison.OrdinalIgnoreCase))
-                    {
-                        File.Copy(node.CurrentFilePath, copy.FullName, true);
-                    }
+                    CopyLocal(node, copy.FullName);
                     // The second argument is that path relative to the script, resolved against the
                     // script's working folder when the script runs.
                     sb.AppendLine("AddFile \"" + EscapePath(target) + "\" \"" + EscapePath(copyPath) + "\"");
@@ -246,14 +242,8 @@ namespace UPB.ScriptEngine
                 if (OptCopyLocal)
                 {
                     // Flattens the full package path, for example "a\b.txt" becomes "a_b.txt", so
-                    // entries with the same name in different folders don't clash; a copy left by
-                    // an earlier generation is overwritten, and a file that already is the copy is
-                    // left as it is.
-                    string copy = Path.GetFullPath(Path.Combine(SaveDirectory, node.FullPath.Replace("\\", "_")));
-                    if (!string.Equals(Path.GetFullPath(node.CurrentFilePath), copy, StringComparison.OrdinalIgnoreCase))
-                    {
-                        File.Copy(node.CurrentFilePath, copy, true);
-                    }
+                    // entries with the same name in different folders don't clash.
+                    CopyLocal(node, Path.Combine(SaveDirectory, node.FullPath.Replace("\\", "_")));
                     sb.AppendLine("Replace \"" + EscapePath(node.FullPath) + "\" \"" + node.FullPath.Replace("\\", "_") + "\"");
                 }
                 else
@@ -287,6 +277,18 @@ namespace UPB.ScriptEngine
             {
                 // Deletes never carry a local copy, since nothing has to be supplied.
                 sb.AppendLine("Delete \"" + EscapePath(node.FullPath) + "\"");
+            }
+        }
+
+        /// <summary>
+        /// Copies the entry's current file into the script folder. A copy left there by an earlier
+        /// generation is overwritten, and a file that already is the copy is left as it is.
+        /// </summary>
+        private void CopyLocal(IPackageEntry node, string copy)
+        {
+            if (!string.Equals(Path.GetFullPath(node.CurrentFilePath), Path.GetFullPath(copy), StringComparison.OrdinalIgnoreCase))
+            {
+                File.Copy(node.CurrentFilePath, copy, true);
             }
         }
 
