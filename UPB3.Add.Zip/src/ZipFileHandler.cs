@@ -55,9 +55,9 @@ namespace UPB3.Add.Zip
             base.VerifyFilePath(stream);
             if (stream.Length < Header.Length) { return false; }
             stream.Seek(0, SeekOrigin.Begin);
-            byte[] b = new byte[4];
-            stream.Read(b, 0, b.Length);
-            return string.Compare(Header, b.ToString(false), true) == 0;
+            byte[] head = new byte[4];
+            stream.Read(head, 0, head.Length);
+            return string.Compare(Header, head.ToString(false), true) == 0;
         }
 
         protected override void Load(RunworkEventArgs e)
@@ -76,18 +76,18 @@ namespace UPB3.Add.Zip
                 if (entry.Name.EndsWith("/") || entry.Name.EndsWith("\\")) { continue; }
                 string targetFileName = Path.Combine(tempRoot, entry.Name);
                 if (!IsInsideFolder(tempRoot, targetFileName)) { continue; }
-                IPackageEntry pack = package.SelectPath(entry.Name.Replace("/", @"\"));
-                pack.Size = entry.Size;
-                pack.DataOffset = entry.Offset;
-                using (Stream sr = zip.GetInputStream(entry))
+                IPackageEntry node = package.SelectPath(entry.Name.Replace("/", @"\"));
+                node.Size = entry.Size;
+                node.DataOffset = entry.Offset;
+                using (Stream entryStream = zip.GetInputStream(entry))
                 {
-                    byte[] b = new byte[pack.Size];
+                    byte[] data = new byte[node.Size];
                     Directory.CreateDirectory(Path.GetDirectoryName(targetFileName));
-                    ICSharpCode.SharpZipLib.Core.StreamUtils.ReadFully(sr, b);
-                    DataEventArgs dataE = new DataEventArgs(args.Package, pack, b);
+                    ICSharpCode.SharpZipLib.Core.StreamUtils.ReadFully(entryStream, data);
+                    DataEventArgs dataE = new DataEventArgs(args.Package, node, data);
                     this.OnDataLoad(dataE);
                     if (dataE.IsCanceled) { continue; }
-                    IOUtility.WriteAllBytes(targetFileName, b);
+                    IOUtility.WriteAllBytes(targetFileName, data);
                     this.OnDataLoaded(dataE);
                 }
             }
@@ -103,23 +103,23 @@ namespace UPB3.Add.Zip
         protected override void Create(RunworkEventArgs e)
         {
             PackageOperationEventArgs args = e.Argument as PackageOperationEventArgs;
-            Stream sr = args.Stream;
-            IPackageEntry[] enlist = args.Package.GetNodesList().ToArray();
-            enlist.ToDictionary(s=>s.FullPath);
-            e.ReportProgress(enlist.Length, 0, "正在创建ZIP包...");
-            ZipOutputStream zip = new ZipOutputStream(sr) { UseZip64 = UseZip64.Off };
-            for (int i = 0; i < enlist.Length; i++)
+            Stream stream = args.Stream;
+            IPackageEntry[] entries = args.Package.GetNodesList().ToArray();
+            entries.ToDictionary(s=>s.FullPath);
+            e.ReportProgress(entries.Length, 0, "正在创建ZIP包...");
+            ZipOutputStream zip = new ZipOutputStream(stream) { UseZip64 = UseZip64.Off };
+            for (int i = 0; i < entries.Length; i++)
             {
-                IPackageEntry node = enlist[i];
-                byte[] b = File.ReadAllBytes(node.CurrentFilePath);
+                IPackageEntry node = entries[i];
+                byte[] data = File.ReadAllBytes(node.CurrentFilePath);
                 e.ReportProgress(i + 1, "压缩 " + node + " 中....");
-                DataEventArgs dataE = new DataEventArgs(args.Package, node, b);
+                DataEventArgs dataE = new DataEventArgs(args.Package, node, data);
                 this.OnDataWrite(dataE);
                 if (dataE.IsCanceled) { continue; }
                 //先填入新建的一个ZipEntry，内容包括该对象记录在压缩包的具体位置
                 ZipEntry newEntry = new ZipEntry(node.FullPath.Replace("\\","/"));
                 zip.PutNextEntry(newEntry);
-                zip.Write(b, 0, b.Length);
+                zip.Write(data, 0, data.Length);
                 this.OnDataWrited(dataE);
                 zip.CloseEntry();
             }
