@@ -120,7 +120,7 @@ namespace UPB3.Addin.Rds
             long DataOffset = headerByte.Length + 4 + 8 + 8;
             long cdata = 0;
 
-            StreamUtility.WriteToStream((int)files.Length, stream);
+            StreamUtility.WriteToStream(files.Length, stream);
             StreamUtility.WriteToStream(DataOffset, stream);//记录当前记录文件偏移量
 
             long positionAfterEntryPointer = stream.Position;
