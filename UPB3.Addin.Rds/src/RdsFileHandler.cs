@@ -23,11 +23,11 @@ namespace UPB3.Addin.Rds
             if (stream.Length < headerByte.Length)
                 return false;
 
-            int len=0;
-            while (len < headerByte.Length)
+            int index=0;
+            while (index < headerByte.Length)
             {
                 int curByte = stream.ReadByte();
-                if (curByte != headerByte[len++])
+                if (curByte != headerByte[index++])
                 {
                     return false;
                 }
@@ -117,11 +117,11 @@ namespace UPB3.Addin.Rds
             e.ReportProgress(0, "正在准备文件列表....");
             string[] files = System.IO.Directory.GetFiles(workpath, "*.*", System.IO.SearchOption.AllDirectories);
 
-            long DataOffset = headerByte.Length + 4 + 8 + 8;
-            long cdata = 0;
+            long FileEntryOffset = headerByte.Length + 4 + 8 + 8;
+            long offsetInData = 0;
 
             StreamUtility.WriteToStream(files.Length, stream);
-            StreamUtility.WriteToStream(DataOffset, stream);//记录当前记录文件偏移量
+            StreamUtility.WriteToStream(FileEntryOffset, stream);//记录当前记录文件偏移量
 
             long positionAfterEntryPointer = stream.Position;
             StreamUtility.WriteToStream((long)0, stream);//记录数据文件头偏移量
@@ -132,12 +132,12 @@ namespace UPB3.Addin.Rds
                 string fileName = files[i];
                 string slicefilename = fileName.Remove(0, workpath.Length).Replace(Path.DirectorySeparatorChar, '\\').Trim('\\');
                 
-                long fl = new FileInfo(fileName).Length;
+                long fileLength = new FileInfo(fileName).Length;
 
                 e.ReportProgress(i+1, slicefilename);
-                StreamUtility.WriteToStream(cdata, stream);
-                cdata += fl;
-                StreamUtility.WriteToStream(fl, stream);
+                StreamUtility.WriteToStream(offsetInData, stream);
+                offsetInData += fileLength;
+                StreamUtility.WriteToStream(fileLength, stream);
                 StreamUtility.WriteToStreamAsUnicodeWithLengthPrefix(slicefilename, stream);
             }
             long positionAfterFilePointer=stream.Position;
@@ -147,8 +147,8 @@ namespace UPB3.Addin.Rds
             {
                 string file = files[i];
                 e.ReportProgress(i + 1, System.IO.Path.GetFileName(file));
-                byte[] bFD = System.IO.File.ReadAllBytes(file);
-                stream.Write(bFD, 0, bFD.Length);
+                byte[] fileData = System.IO.File.ReadAllBytes(file);
+                stream.Write(fileData, 0, fileData.Length);
             }
             stream.Seek(positionAfterEntryPointer, SeekOrigin.Begin);
             StreamUtility.WriteToStream(positionAfterFilePointer, stream);
