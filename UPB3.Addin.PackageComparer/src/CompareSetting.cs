@@ -130,12 +130,12 @@ namespace UPB3.Addin.PackageComparer
             }
             dlg.Title = "正在比较中, 请稍等....";
             dlg.TaskCount = 0;
-            var _addList = destList.Except(srcList, StringComparer.OrdinalIgnoreCase).ToList();//目标包中的文件路径 排除 源包中文件路径 = 新增文件路径
-            var _deleteList = srcList.Except(destList, StringComparer.OrdinalIgnoreCase).ToList();//源包中文件路径 排除 目标包中的文件路径=旧文件路径（需删除）
+            var addList = destList.Except(srcList, StringComparer.OrdinalIgnoreCase).ToList();//目标包中的文件路径 排除 源包中文件路径 = 新增文件路径
+            var deleteList = srcList.Except(destList, StringComparer.OrdinalIgnoreCase).ToList();//源包中文件路径 排除 目标包中的文件路径=旧文件路径（需删除）
 
             // Without MD5, this list is always empty, so files present in both packages are kept
             // even if their content differs.
-            var _replaceList = _compareMd5 ? srcList.Intersect(destList, StringComparer.OrdinalIgnoreCase)//获得相同路径的包文件
+            var replaceList = _compareMd5 ? srcList.Intersect(destList, StringComparer.OrdinalIgnoreCase)//获得相同路径的包文件
                                                      .Where(s => srcMd5[s] != destMd5[s])//srcMc5中的文件路径 与 destMc5中的文件路径比较不一致的
                                                      .ToList() : new System.Collections.Generic.List<string>();//(文件路经相同)并且md5码不相同的文件路径
             dlg.Title = "正在应用更改, 请稍等....";
@@ -144,25 +144,25 @@ namespace UPB3.Addin.PackageComparer
             Invoke(new Action(() =>
             {
                 //添加文件
-                foreach (var item in _addList)
+                foreach (var item in addList)
                 {
                     // Added files point at the other package's current file, so that file must
                     // stay available until saving.
                     _srcPackage.SelectPath(item).ReplacedFilePath = destNode[item].CurrentFilePath;
                 }
                 //删除文件
-                foreach (var item in _deleteList)
+                foreach (var item in deleteList)
                 {
                     _srcPackage.SelectPath(item).MarkRemove();
                 }
                 //修改文件
-                foreach (var item in _replaceList)
+                foreach (var item in replaceList)
                 {
                     _srcPackage.SelectPath(item).ReplacedFilePath = destNode[item].CurrentFilePath;
                 }
-                Information(string.Format("对比同步完成, 目标包已添加 {0} 个文件, 修改 {1} 个文件, 删除 {2} 个文件.\n所有操作均可撤消, 尚未保存, 请及时保存.\n在保存前, 参考包请不要修改或关闭, 否则可能会有错误发生.", _addList.Count, _replaceList.Count, _deleteList.Count));
+                Information(string.Format("对比同步完成, 目标包已添加 {0} 个文件, 修改 {1} 个文件, 删除 {2} 个文件.\n所有操作均可撤消, 尚未保存, 请及时保存.\n在保存前, 参考包请不要修改或关闭, 否则可能会有错误发生.", addList.Count, replaceList.Count, deleteList.Count));
                 var frm = new CompareResult();
-                frm.AttachResults(_addList, _deleteList, _replaceList);
+                frm.AttachResults(addList, deleteList, replaceList);
                 frm.ShowDialog();
             }));
         }
