@@ -171,7 +171,7 @@ namespace UPB3.Addin.PackageComparer
         /// Add throws on a duplicate FullPath, including one that differs only in case. Only files
         /// are recorded, so empty directories produce no entries.
         /// </summary>
-        void AddFilesToDictionary(IPackageEntry entry, System.Collections.Generic.Dictionary<string, string> dict, System.Collections.Generic.Dictionary<string, IPackageEntry> dictNode)
+        void AddFilesToDictionary(IPackageEntry entry, System.Collections.Generic.Dictionary<string, string> md5ByPath, System.Collections.Generic.Dictionary<string, IPackageEntry> entryByPath)
         {
             if (entry.IsDirectory)
             {
@@ -179,26 +179,26 @@ namespace UPB3.Addin.PackageComparer
                 foreach (var sn in entry.SubList)
                 {
                     if (sn.IsDirectory)
-                        AddFilesToDictionary(sn, dict, dictNode);
+                        AddFilesToDictionary(sn, md5ByPath, entryByPath);
                     else
                     {
-                        dict.Add(sn.FullPath, null);
-                        dictNode.Add(sn.FullPath, sn);
+                        md5ByPath.Add(sn.FullPath, null);
+                        entryByPath.Add(sn.FullPath, sn);
                     }
                 }
             }
             else
             {
-                dict.Add(entry.FullPath, null);
-                dictNode.Add(entry.FullPath, entry);
+                md5ByPath.Add(entry.FullPath, null);
+                entryByPath.Add(entry.FullPath, entry);
             }
         }
 
-        void AddFilesToDictionary(IPackage package, System.Collections.Generic.Dictionary<string, string> dict, System.Collections.Generic.Dictionary<string, IPackageEntry> dictNode)
+        void AddFilesToDictionary(IPackage package, System.Collections.Generic.Dictionary<string, string> md5ByPath, System.Collections.Generic.Dictionary<string, IPackageEntry> entryByPath)
         {
             foreach (var sn in package.SubList)
             {
-                AddFilesToDictionary(sn, dict, dictNode);
+                AddFilesToDictionary(sn, md5ByPath, entryByPath);
             }
         }
     }
