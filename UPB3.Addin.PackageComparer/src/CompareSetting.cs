@@ -102,11 +102,11 @@ namespace UPB3.Addin.PackageComparer
             var srcMd5 = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             var destMd5 = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             var srcEntry = new System.Collections.Generic.Dictionary<string, IPackageEntry>(StringComparer.OrdinalIgnoreCase);
-            var destNode = new System.Collections.Generic.Dictionary<string, IPackageEntry>(StringComparer.OrdinalIgnoreCase);
+            var destEntry = new System.Collections.Generic.Dictionary<string, IPackageEntry>(StringComparer.OrdinalIgnoreCase);
             dlg.Title = "正在准备文件列表....";
             dlg.TaskCount = 0;
             AddFilesToDictionary(_srcPackage, srcMd5, srcEntry);//计算源包文件（在用户界面显示包，而并非包文件本身）
-            AddFilesToDictionary(_destPackage, destMd5, destNode);//计算目标包文件（在用户界面显示包，而并非包文件本身）
+            AddFilesToDictionary(_destPackage, destMd5, destEntry);//计算目标包文件（在用户界面显示包，而并非包文件本身）
             // The keys are copied to arrays because the MD5 loops write into the same
             // dictionaries. Enumerating Keys while doing that would throw.
             var srcList = srcMd5.Keys.ToArray();
@@ -125,7 +125,7 @@ namespace UPB3.Addin.PackageComparer
                 foreach (var path in destList)//目标包文件操作
                 {
                     dlg.TaskIndex++;
-                    destMd5[path] = File.ReadAllBytes(destNode[path].CurrentFilePath).Md5String();
+                    destMd5[path] = File.ReadAllBytes(destEntry[path].CurrentFilePath).Md5String();
                 }
             }
             dlg.Title = "正在比较中, 请稍等....";
@@ -148,7 +148,7 @@ namespace UPB3.Addin.PackageComparer
                 {
                     // Added files point at the other package's current file, so that file must
                     // stay available until saving.
-                    _srcPackage.SelectPath(item).ReplacedFilePath = destNode[item].CurrentFilePath;
+                    _srcPackage.SelectPath(item).ReplacedFilePath = destEntry[item].CurrentFilePath;
                 }
                 //删除文件
                 foreach (var item in deleteList)
@@ -158,7 +158,7 @@ namespace UPB3.Addin.PackageComparer
                 //修改文件
                 foreach (var item in replaceList)
                 {
-                    _srcPackage.SelectPath(item).ReplacedFilePath = destNode[item].CurrentFilePath;
+                    _srcPackage.SelectPath(item).ReplacedFilePath = destEntry[item].CurrentFilePath;
                 }
                 Information(string.Format("对比同步完成, 目标包已添加 {0} 个文件, 修改 {1} 个文件, 删除 {2} 个文件.\n所有操作均可撤消, 尚未保存, 请及时保存.\n在保存前, 参考包请不要修改或关闭, 否则可能会有错误发生.", addList.Count, replaceList.Count, deleteList.Count));
                 var frm = new CompareResult();
