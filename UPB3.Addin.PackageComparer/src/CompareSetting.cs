@@ -32,7 +32,7 @@ namespace UPB3.Addin.PackageComparer
             //重要：禁止已经修改的包被选择为目标包
             foreach (var package in mainForm.AllPackages)
             {
-                // Only the package's direct sub-entries are checked for a non-Normal status. Every
+                // Only the package's direct sub-entries are checked for a non-Original status. Every
                 // package goes into cbDest, but only unmodified ones go into cbSrc.
                 var isModified = package.SubList.Any(s => s.Status != NodeStatus.Original);
                 var pd = new PackageDescriptor(package);
