@@ -27,10 +27,9 @@ namespace UPB3.Addin.PackageComparer
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            var mainForm = MainForm.InstanceForm;
 
             //重要：禁止已经修改的包被选择为目标包
-            foreach (var package in mainForm.AllPackages)
+            foreach (var package in MainForm.InstanceForm.AllPackages)
             {
                 // Only the package's direct sub-entries are checked for a non-Original status. Every
                 // package goes into cbDest, but only unmodified ones go into cbSrc.
