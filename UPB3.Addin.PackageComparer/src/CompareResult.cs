@@ -28,7 +28,7 @@ namespace UPB3.Addin.PackageComparer
 
             var items = addList.Select(s => new ListViewItem(s, "add", addGroup))
                 .Concat(deleteList.Select(s => new ListViewItem(s, "delete", deleteGroup)))
-                .Concat(replaceList.Select(s => new ListViewItem(s, "replace", replaceGroup))).ToArray(); ;
+                .Concat(replaceList.Select(s => new ListViewItem(s, "replace", replaceGroup))).ToArray();
 
             listView1.Items.AddRange(items);
 
