@@ -75,9 +75,9 @@ namespace UniversalPackageBuilder.Addin.Rdb
 
             package.HeaderOffset = ReadInt64(stream);
 
-            long dataLength = ReadInt64(stream);
+            long indexLength = ReadInt64(stream);
 
-            package.DataOffset = dataLength + package.HeaderOffset;
+            package.DataOffset = indexLength + package.HeaderOffset;
 
             List<IPackageEntry> fileNodes = new List<IPackageEntry>(package.FileCount);
 
@@ -161,7 +161,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
 
             long currentOffset = 0;
 
-            long headerLength = 0;
+            long indexLength = 0;
             for (int fileIndex = 0; fileIndex < nodes.Length; fileIndex++)
             {
                 string fileFullPath = nodes[fileIndex].FullPath;
@@ -174,7 +174,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
 
                 currentOffset += fileSize;
 
-                headerLength += GetPackageEntryLength(fileNode);
+                indexLength += GetPackageEntryLength(fileNode);
             }
 
             e.ReportProgress(0, "写入文件索引....");
@@ -188,7 +188,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
 
                 bw.Write(GetHeaderLength());
 
-                bw.Write(headerLength);
+                bw.Write(indexLength);
 
                 // 写入文件索引
                 for (int fileIndex = 0; fileIndex < nodes.Length; fileIndex++)
