@@ -49,7 +49,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
         {
             base.VerifyFilePath(stream);
 
-            return stream.Length >= 36 && ReadAnsiString(stream, 16) == Header;
+            return stream.Length >= GetHeaderLength() && ReadAnsiString(stream, 16) == Header;
         }
 
         /// <summary>
