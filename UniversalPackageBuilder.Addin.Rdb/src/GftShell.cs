@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FSLib.Windows.Controls.Common;
 using UniversalPackageBuilder.Addin.Rdb.Properties;
 using UniversalPackageBuilder3.Processor;
 using UniversalPackageBuilder3.UI;
@@ -24,7 +23,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 (CurrentEntry == null || CurrentEntry.IsDirectory);
             menuItem.Click += menuItem_Click;
             menuItems.Add(menuItem);
-            ((FunctionalContextMenuStrip)FileListContextMenu).SetItemVisibleStateEvaluator(menuItem, visibleDelegate);
+            FileListContextMenu.SetItemVisibleStateEvaluator(menuItem, visibleDelegate);
             RegisterFileListContextMenuItem(true, menuItems);
         }
 
