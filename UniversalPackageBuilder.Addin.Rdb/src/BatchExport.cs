@@ -127,7 +127,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
             }
             if (_convGftFile)
             {
-                var files2 = new List<string>();
+                var gftFiles = new List<string>();
                 dlg.Title = "正在准备中...";
                 dlg.Information = "正在扫描GFT文件....";
                 dlg.Progress = 0;
@@ -139,14 +139,14 @@ namespace UniversalPackageBuilder.Addin.Rdb
                     // Skips folders that do not exist on disk.
                     if (System.IO.Directory.Exists(folderList[i]))
                     {
-                        files2.AddRange(System.IO.Directory.GetFiles(folderList[i], "*.gft", System.IO.SearchOption.AllDirectories));
+                        gftFiles.AddRange(System.IO.Directory.GetFiles(folderList[i], "*.gft", System.IO.SearchOption.AllDirectories));
                     }
                 }
-                dlg.ProgressMax = files2.Count;
+                dlg.ProgressMax = gftFiles.Count;
                 dlg.Title = "正在转换GFT...";
-                for (int i = 0; i < files2.Count; i++)
+                for (int i = 0; i < gftFiles.Count; i++)
                 {
-                    var file = files2[i];
+                    var file = gftFiles[i];
                     dlg.Progress = i + 1;
                     dlg.Information = "正在处理 " + System.IO.Path.GetFileName(file);
                     string ext;
