@@ -18,7 +18,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
         /// packages open one at a time and TargetPath stays fixed until the PackageOpened handler
         /// has read it.
         /// </summary>
-        private System.Threading.AutoResetEvent _event = new System.Threading.AutoResetEvent(true);
+        private System.Threading.AutoResetEvent _loadFinished = new System.Threading.AutoResetEvent(true);
 
         public BatchExport()
         {
@@ -73,14 +73,14 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 // Only successfully opened packages are listed, so failed ones are never scanned
                 // for GFT files.
                 folderList.Add(_handler.TargetPath);
-                _event.Set();
+                _loadFinished.Set();
             };
             _handler.PackageOpenFailed += (s, e) =>
             {
                 // The message box is shown on the form's thread, then the wait is released so the
                 // loop moves on to the next file.
                 ControlExtensionMethods.Invoke(this, new Action<string>(p => Information(p + " 打开失败！")), e.Path);
-                _event.Set();
+                _loadFinished.Set();
             };
 
             // 收集文件名
@@ -119,11 +119,11 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 {
                     targetPath = string.Format("{0} ({1})", path, counter++);
                 }
-                _event.Reset();
+                _loadFinished.Reset();
                 _handler.TargetPath = targetPath;
                 _handler.LoadPackage(files[i], Env.OpenFileRead(files[i]));
                 // Blocks until PackageOpened or PackageOpenFailed sets the event.
-                _event.WaitOne();
+                _loadFinished.WaitOne();
             }
             if (_convGftFile)
             {
