@@ -44,11 +44,11 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 }
             }
 
-            byte[] bufferNew = GetImageData(buffer);
-            imageType = GuessFileExtension(bufferNew);
+            byte[] imageData = GetImageData(buffer);
+            imageType = GuessFileExtension(imageData);
             try
             {
-                return bufferNew.ToImage();
+                return imageData.ToImage();
             }
             catch (Exception)
             {
