@@ -29,9 +29,9 @@ namespace UniversalPackageBuilder.Addin.Rdb
         public override void Connect()
         {
             PathCollection["qq"] = Config.Current.Cfg.GetConfig<string>(QqPathKey);
-            var toolui = new ToolStripMenuItem("批量导出RDB...", Resources.icon);
-            toolui.Click += this.menu_Click;
-            this.MainForm.ToolbarToolMenu.DropDownItems.Add(toolui);
+            var menuItem = new ToolStripMenuItem("批量导出RDB...", Resources.icon);
+            menuItem.Click += this.menu_Click;
+            this.MainForm.ToolbarToolMenu.DropDownItems.Add(menuItem);
         }
 
         /// <summary>
