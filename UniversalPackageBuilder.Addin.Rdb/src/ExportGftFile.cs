@@ -36,8 +36,8 @@ namespace UniversalPackageBuilder.Addin.Rdb
                 Information("请选择导出的目录！");
                 return;
             }
-            var n = DoExport(txtPath.Text);
-            Information(string.Format("已经成功导出了 {0} 个文件。", n));
+            var exportedCount = DoExport(txtPath.Text);
+            Information(string.Format("已经成功导出了 {0} 个文件。", exportedCount));
             Close();
         }
 
