@@ -10,7 +10,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
         [Action("OpenQqRdb")]
         public void OpenQqRdb()
         {
-            string open = UiInvoke(() =>
+            string filePath = UiInvoke(() =>
             {
                 RdbSelector selector = new RdbSelector();
                 if (selector.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -21,7 +21,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
             }
    );
 
-            EngineManager.GetScriptInstance<PackageMethods>().Open(open);
+            EngineManager.GetScriptInstance<PackageMethods>().Open(filePath);
         }
 
         public override string Name
