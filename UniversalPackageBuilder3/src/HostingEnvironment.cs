@@ -9,7 +9,7 @@ namespace UniversalPackageBuilder3
     public static class HostingEnvironment
     {
         private static NameValueCollection _environmentVars = new NameValueCollection();
-        private static NameValueCollection _tmpEenvironmentVars = new NameValueCollection();
+        private static NameValueCollection _tmpEnvironmentVars = new NameValueCollection();
         private static readonly Regex _envReg = new Regex(@"\$\{([0-9a-z\:]+)\}", RegexOptions.IgnoreCase);
 
         public static void RegisterEnvironmentVar(String name, String value)
@@ -19,7 +19,7 @@ namespace UniversalPackageBuilder3
 
         public static void RegisterTmpEnvironmentVar(String name, String value)
         {
-            _tmpEenvironmentVars[name] = value;
+            _tmpEnvironmentVars[name] = value;
         }
 
         public static String GetEnvironmentVar(String name)
@@ -29,12 +29,12 @@ namespace UniversalPackageBuilder3
 
         public static String GetTmpEnvironmentVar(String name)
         {
-            return _tmpEenvironmentVars[name] ?? "";
+            return _tmpEnvironmentVars[name] ?? "";
         }
 
         public static void ResetTmpEnvironment()
         {
-            _tmpEenvironmentVars.Clear();
+            _tmpEnvironmentVars.Clear();
         }
 
         public static String ExpandEnvironmentVar(String value)
