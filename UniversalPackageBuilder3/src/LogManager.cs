@@ -8,9 +8,9 @@ namespace UniversalPackageBuilder3
     {
         private LogView _log;
 
-        public LogManager(LogView assocatedControl)
+        public LogManager(LogView associatedControl)
         {
-            this._log = assocatedControl;
+            this._log = associatedControl;
             this._log.RegisteImage(LogType.Information.ToString(), Resources.info_16);
             this._log.RegisteImage(LogType.Start.ToString(), Resources._131);
             this._log.RegisteImage(LogType.Success.ToString(), Resources.tick_16);
