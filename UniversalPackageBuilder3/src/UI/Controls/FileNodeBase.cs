@@ -16,7 +16,7 @@ namespace UniversalPackageBuilder3.UI.Controls
             this.NodeType = NodeType.DetailFileNode;
             // The lowercased extension is used as the image key only when ProcessorManager reports
             // an icon for it; otherwise the default file image is used.
-            this.SelectedImageKey = this.ImageKey = ProcessorManager.IsExtensionIconValid(entry.Extension) ? entry.Extension.ToLower() : OpenedFileList.DefaultFileImagKey;
+            this.SelectedImageKey = this.ImageKey = ProcessorManager.IsExtensionIconValid(entry.Extension) ? entry.Extension.ToLower() : OpenedFileList.DefaultFileImageKey;
             this.Text = entry.FileName;
         }
     }
@@ -134,8 +134,8 @@ namespace UniversalPackageBuilder3.UI.Controls
         {
             this.PackageEntry = entry;
             this.NodeType = NodeType.FolderNode;
-            this.SelectedImageKey = OpenedFileList.DefaultFolderOpenImagKey;
-            this.ImageKey = OpenedFileList.DefaultFolderImagKey;
+            this.SelectedImageKey = OpenedFileList.DefaultFolderOpenImageKey;
+            this.ImageKey = OpenedFileList.DefaultFolderImageKey;
             this.Text = Path.GetFileName(entry.FileName);
             // The whole subtree is built eagerly and recursively, in SubList order.
             foreach (IPackageEntry item in entry.SubList)

@@ -18,9 +18,9 @@ namespace UniversalPackageBuilder3.UI.Controls
     public class OpenedFileList : TreeView
     {
         internal static readonly string DefaultPackageImageKey = "_defaultpackage";
-        internal static readonly string DefaultFileImagKey = "_defaultfile";
-        internal static readonly string DefaultFolderImagKey = "_defaultfolder";
-        internal static readonly string DefaultFolderOpenImagKey = "_defaultfolder_open";
+        internal static readonly string DefaultFileImageKey = "_defaultfile";
+        internal static readonly string DefaultFolderImageKey = "_defaultfolder";
+        internal static readonly string DefaultFolderOpenImageKey = "_defaultfolder_open";
         /// <summary>
         /// Status tag colours: blue marks added entries, green marks deleted ones, and red marks
         /// changed entries or a changed package.
@@ -276,9 +276,9 @@ namespace UniversalPackageBuilder3.UI.Controls
                     ImageSize = new Size(16, 16)
                 };
             ImageList.Images.Add(DefaultPackageImageKey, Properties.Resources.package);
-            ImageList.Images.Add(DefaultFileImagKey, Properties.Resources.file);
-            ImageList.Images.Add(DefaultFolderImagKey, Properties.Resources.folder_16);
-            ImageList.Images.Add(DefaultFolderOpenImagKey, Properties.Resources.right_16);
+            ImageList.Images.Add(DefaultFileImageKey, Properties.Resources.file);
+            ImageList.Images.Add(DefaultFolderImageKey, Properties.Resources.folder_16);
+            ImageList.Images.Add(DefaultFolderOpenImageKey, Properties.Resources.right_16);
             // File handler icons are keyed by the handler's full type name, which is the key
             // PackageNode uses for its image.
             ProcessorManager.FileHandlers.Where(s => s.Icon != null)
