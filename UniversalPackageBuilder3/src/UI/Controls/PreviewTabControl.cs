@@ -44,15 +44,15 @@ namespace UniversalPackageBuilder3.UI.Controls
         /// <returns>如果找到则返回预览窗体，否则返回空</returns>
         public IPreviewControl GetPreviewHandler(NodeType type, string extension)
         {
-            IPreviewHandler reaHandler = null;
+            IPreviewHandler previewHandler = null;
             TabPage tabPage = null;
             IPreviewControl preview = null;
 
             foreach (TabPage item in this.TabPages)
             {
                 // Each tab holds its preview control as its first control.
-                IPreviewControl cp = item.Controls[0] as IPreviewControl;
-                IPreviewHandler handler = cp.PreviewHandler;
+                IPreviewControl tabPreview = item.Controls[0] as IPreviewControl;
+                IPreviewHandler handler = tabPreview.PreviewHandler;
                 // The handler's PreviewType must contain every flag of the requested type.
                 if ((handler.PreviewType & type) == type)
                 {
@@ -62,38 +62,38 @@ namespace UniversalPackageBuilder3.UI.Controls
                         // compared ignoring case. Other node types reuse the first matching tab.
                         if (handler.SupportExtensions.Contains(extension, System.StringComparer.OrdinalIgnoreCase))
                         {
-                            reaHandler = handler;
-                            preview = cp;
+                            previewHandler = handler;
+                            preview = tabPreview;
                             tabPage = item;
                             break;
                         }
                     }
                     else
                     {
-                        reaHandler = handler;
-                        preview = cp;
+                        previewHandler = handler;
+                        preview = tabPreview;
                         tabPage = item;
                         break;
                     }
                 }
             }
-            if (reaHandler == null)
+            if (previewHandler == null)
             {
                 // No open tab fits, so a new handler is requested; null means nothing can preview
                 // this node.
-                reaHandler = ProcessorManager.GetPreviewHandler(type, extension);
-                if (reaHandler == null)
+                previewHandler = ProcessorManager.GetPreviewHandler(type, extension);
+                if (previewHandler == null)
                     return null;
-                if (reaHandler.Icon != null)
-                    this.ImageList.Images.Add(reaHandler.GetType().FullName, reaHandler.Icon);
-                tabPage = new TabPage(reaHandler.Name)
+                if (previewHandler.Icon != null)
+                    this.ImageList.Images.Add(previewHandler.GetType().FullName, previewHandler.Icon);
+                tabPage = new TabPage(previewHandler.Name)
                 {
-                    ImageKey = reaHandler.GetType().FullName,
-                    ImageIndex = ImageList.Images.IndexOfKey(reaHandler.GetType().FullName)
+                    ImageKey = previewHandler.GetType().FullName,
+                    ImageIndex = ImageList.Images.IndexOfKey(previewHandler.GetType().FullName)
                 };
                 // The tab is filled with a new preview control docked to fill it before it is
                 // added, since adding the first tab already selects it.
-                preview = reaHandler.CreatePreview(MainForm.InstanceForm);
+                preview = previewHandler.CreatePreview(MainForm.InstanceForm);
 
                 var control = preview.PreviewControl;
                 control.Dock = DockStyle.Fill;
