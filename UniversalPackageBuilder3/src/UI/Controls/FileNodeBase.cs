@@ -167,10 +167,10 @@ namespace UniversalPackageBuilder3.UI.Controls
              node = new DetailFileNode(entry);
             // Inserts before the first child whose entry compares greater, appending when none
             // does. With children a and c, adding b goes at c's index, giving a, b, c.
-            FileNodeBase mode = this.Nodes.Cast<FileNodeBase>().FirstOrDefault(s => s.PackageEntry.CompareTo(entry) > 0);
-            if (mode == null) this.Nodes.Add(node);
+            FileNodeBase insertPos = this.Nodes.Cast<FileNodeBase>().FirstOrDefault(s => s.PackageEntry.CompareTo(entry) > 0);
+            if (insertPos == null) this.Nodes.Add(node);
             else
-                this.Nodes.Insert(mode.Index, node);
+                this.Nodes.Insert(insertPos.Index, node);
         }
     }
 }
