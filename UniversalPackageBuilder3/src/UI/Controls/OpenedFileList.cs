@@ -145,7 +145,7 @@ namespace UniversalPackageBuilder3.UI.Controls
             return node as FileNodeBase;
         }
 
-        private void AttachPackageEvents(IPackage package)
+        private void NotifyPackageLoadReady(IPackage package)
         {
             // Raises only the load-ready notification, carrying the package and its path.
             FileHandlerEventsRouter.OnPackageLoadReady(this, new PackageOperationEventArgs { Package = package, Path = package.Path });
@@ -162,7 +162,7 @@ namespace UniversalPackageBuilder3.UI.Controls
             // as the selected package.
             this.Nodes.Add(item);
             this.SelectedNode = item;
-            AttachPackageEvents(package);
+            NotifyPackageLoadReady(package);
         }
         /// <summary>
         /// 添加文件进行打开
