@@ -178,7 +178,7 @@ namespace UniversalPackageBuilder3.UI.Controls
                 return true;
 
             MainForm.Logger.LogStartInformation("正在测试文件 “{0}” 的文件类型", Path.GetFileName(path));
-            IFileHandler[] ret;
+            IFileHandler[] handlers;
             // The dialog runs TestPackageType on the path and returns the matching handlers
             // through ResultData.
             using (WaitingDialog dlg = new WaitingDialog())
@@ -187,24 +187,24 @@ namespace UniversalPackageBuilder3.UI.Controls
                 dlg.StartPosition = FormStartPosition.CenterScreen;
                 dlg.Data = path;
                 dlg.ShowDialog();
-                ret = dlg.ResultData as IFileHandler[];
+                handlers = dlg.ResultData as IFileHandler[];
             }
             // Covers both the case where no handler matched and the case where a result was never
             // set.
-            if (ret == null || ret.Length == 0)
+            if (handlers == null || handlers.Length == 0)
             {
                 MainForm.Logger.LogBlockInformation("暂不支持的文件类型： “{0}”", Path.GetFileName(path));
                 FunctionalForm.Information("很抱歉，我们还不知道如何去打开这个文件 :-(");
                 return false;
             }
-            else if (ret.Length == 1)
+            else if (handlers.Length == 1)
             {
-                MainForm.Logger.LogTip("已检测文件 “{0}” 的文件类型：{1}", Path.GetFileName(path), ret[0].Name);
+                MainForm.Logger.LogTip("已检测文件 “{0}” 的文件类型：{1}", Path.GetFileName(path), handlers[0].Name);
 
                 MainForm.Logger.LogStartInformation("正在打开文件 “{0}”", Path.GetFileName(path));
                 // The handler gets a fresh stream, because the one used for probing is disposed
                 // after the test.
-                ret[0].LoadPackage(path, Env.OpenFileRead(path));
+                handlers[0].LoadPackage(path, Env.OpenFileRead(path));
                 return true;
 
             }
@@ -213,7 +213,7 @@ namespace UniversalPackageBuilder3.UI.Controls
                 MainForm.Logger.LogTip("检测到多种支持类型，请选择");
                 // Several handlers accepted the file, so the user picks one. Cancelling returns
                 // false and nothing is loaded.
-                var selector = new MultiFileHandlerFound { Handlers = ret };
+                var selector = new MultiFileHandlerFound { Handlers = handlers };
                 using (selector)
                 if (selector.ShowDialog() == DialogResult.OK)
                 {
