@@ -79,10 +79,10 @@ namespace UniversalPackageBuilder3.UI.Dialogs.OptionPanel
             editor.Editor = selectedItems[0].Tag as UniversalPackageBuilder3.Configuration.ExternalEditor;
             if (editor.ShowDialog() == DialogResult.OK)
             {
-                ListViewItem item1 = selectedItems[0];
-                item1.SubItems[0].Text = editor.Editor.Extension;
-                item1.SubItems[1].Text = editor.Editor.ExecuteFile;
-                item1.SubItems[2].Text = editor.Editor.Argument;
+                ListViewItem item = selectedItems[0];
+                item.SubItems[0].Text = editor.Editor.Extension;
+                item.SubItems[1].Text = editor.Editor.ExecuteFile;
+                item.SubItems[2].Text = editor.Editor.Argument;
                 this.editList.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
                 Config.Current.ExternalEditorManager.Add(editor.Editor);
             }
