@@ -9,9 +9,9 @@ namespace UniversalPackageBuilder3
         {
             if (entry.IsDirectory)
             {
-                foreach (IPackageEntry entry2 in entry.SubList)
+                foreach (IPackageEntry child in entry.SubList)
                 {
-                    AddNodesToList(entry2, list);
+                    AddNodesToList(child, list);
                 }
             }
             else
