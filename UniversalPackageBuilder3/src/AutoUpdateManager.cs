@@ -35,9 +35,9 @@ namespace UniversalPackageBuilder3
 
         private void updater_Error(object sender, EventArgs e)
         {
-            string param = "检查更新时遇到问题：" + Updater.Instance.Context.Exception.Message;
-            MainForm.Logger.LogBlockInformation(param, new object[0]);
-            MainForm.InstanceForm.SetStatusText(param);
+            string text = "检查更新时遇到问题：" + Updater.Instance.Context.Exception.Message;
+            MainForm.Logger.LogBlockInformation(text, new object[0]);
+            MainForm.InstanceForm.SetStatusText(text);
             MainForm.InstanceForm.EndOperation();
             _inExecute = false;
         }
