@@ -13,20 +13,20 @@ namespace UniversalPackageBuilder3.Configuration
     /// </summary>
     public class ExternalEditorManager
     {
-        private IConfig _externalEditor;
+        private IConfig _editorConfig;
         public ExternalEditorManager(IConfig parentConfig)
         {
-            _externalEditor = parentConfig.GetSubStorage("ExternalEditor");
+            _editorConfig = parentConfig.GetSubStorage("ExternalEditor");
         }
         internal void Load()
         {
             // An entry with no executable is skipped, so it leaves idlist at the next Unload.
-            foreach (string id in _externalEditor.GetConfig("idlist", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string id in _editorConfig.GetConfig("idlist", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string exe = _externalEditor.GetConfig(id + "_exe", "");
+                string exe = _editorConfig.GetConfig(id + "_exe", "");
                 if (exe.IsNullOrEmpty())
                     continue;
-                _list.Add(new ExternalEditor(id.ToInt32(), exe, _externalEditor.GetConfig(id + "_cmd", "")) { Extension = _externalEditor.GetConfig(id + "_ext", "") });
+                _list.Add(new ExternalEditor(id.ToInt32(), exe, _editorConfig.GetConfig(id + "_cmd", "")) { Extension = _editorConfig.GetConfig(id + "_ext", "") });
             }
         }
         /// <summary>
@@ -34,14 +34,14 @@ namespace UniversalPackageBuilder3.Configuration
         /// </summary>
         internal void Unload()
         {
-            _externalEditor.SetConfig("idlist", _list.Select(s => s.ID.ToString()).Join(","));
+            _editorConfig.SetConfig("idlist", _list.Select(s => s.ID.ToString()).Join(","));
         }
         public void Remove(ExternalEditor editor)
         {
             _list.Remove(editor);
             string id = editor.ID.ToString();
-            _externalEditor.DeleteConfig(id + "_cmd");
-            _externalEditor.DeleteConfig(id + "_exe");
+            _editorConfig.DeleteConfig(id + "_cmd");
+            _editorConfig.DeleteConfig(id + "_exe");
         }
         public void Add(ExternalEditor editor)
         {
@@ -56,14 +56,14 @@ namespace UniversalPackageBuilder3.Configuration
             }
 
             string id = editor.ID.ToString();
-            _externalEditor.SetConfig(id + "_exe", editor.ExecuteFile);
-            _externalEditor.SetConfig(id + "_cmd", editor.Argument);
-            _externalEditor.SetConfig(id + "_ext", editor.Extension);
+            _editorConfig.SetConfig(id + "_exe", editor.ExecuteFile);
+            _editorConfig.SetConfig(id + "_cmd", editor.Argument);
+            _editorConfig.SetConfig(id + "_ext", editor.Extension);
         }
         public int LastID
         {
-            get { return _externalEditor.GetConfig("lastId", -1); }
-            set { _externalEditor.SetConfig("lastId", value); }
+            get { return _editorConfig.GetConfig("lastId", -1); }
+            set { _editorConfig.SetConfig("lastId", value); }
         }
         private int GetNewID()
         {
