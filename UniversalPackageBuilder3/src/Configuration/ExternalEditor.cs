@@ -52,11 +52,11 @@ namespace UniversalPackageBuilder3.Configuration
 
         public void Start(string filePath)
         {
-            ProcessStartInfo p = (ProcessStartInfo)this;
-            p.Arguments = p.Arguments.FormatWith(filePath);
+            ProcessStartInfo startInfo = (ProcessStartInfo)this;
+            startInfo.Arguments = startInfo.Arguments.FormatWith(filePath);
             try
             {
-                Process.Start(p);
+                Process.Start(startInfo);
             }
             catch (Exception ex)
             {
