@@ -120,7 +120,7 @@ namespace UniversalPackageBuilder3.UI.Controls
                 if (node.PackageEntry == entry) return node;
                 if (node is FolderNode)
                 {
-                    FileNodeBase found = (node as FolderNode).FindNode(entry);
+                    FileNodeBase found = node.FindNode(entry);
                     if (found != null) return found;
                 }
             }
