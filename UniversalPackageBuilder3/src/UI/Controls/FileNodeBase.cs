@@ -104,8 +104,7 @@ namespace UniversalPackageBuilder3.UI.Controls
         {
             get
             {
-                PackageNode parent = this.GetPackageNode();
-                return parent.Package;
+                return this.GetPackageNode().Package;
             }
         }
 

@@ -331,12 +331,11 @@ namespace UniversalPackageBuilder3.UI.Controls
             MainForm.InstanceForm.StatusLabel.Text = "正在关闭...";
             MainForm.InstanceForm.SetStatusProgress(0, 0);
             MainForm.Logger.LogStartInformation("正在关闭...");
-            string temp = package.TempRoot;
             try
             {
                 // A failure to delete the temporary folder is ignored, and the package is still
                 // closed.
-                Directory.Delete(temp, true);
+                Directory.Delete(package.TempRoot, true);
 
             }
             catch (Exception) { }
