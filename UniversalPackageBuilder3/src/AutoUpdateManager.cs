@@ -28,7 +28,7 @@ namespace UniversalPackageBuilder3
                 instance.Error += new EventHandler(this.updater_Error);
                 this._cfg.LastUpdateTime = new DateTime?(DateTime.Now);
                 MainForm.InstanceForm.BeginOperation(-1, "正在联网检查更新...");
-                MainForm.Logger.LogStartInformation("正在联网检查更新...", new object[0]);
+                MainForm.Logger.LogStartInformation("正在联网检查更新...");
                 Updater.CheckUpdateSimple("https://www.bellavex.net/service/update2/42/31/{0}", "update_c.xml");
             }
         }
@@ -36,7 +36,7 @@ namespace UniversalPackageBuilder3
         private void updater_Error(object sender, EventArgs e)
         {
             string text = "检查更新时遇到问题：" + Updater.Instance.Context.Exception.Message;
-            MainForm.Logger.LogBlockInformation(text, new object[0]);
+            MainForm.Logger.LogBlockInformation(text);
             MainForm.InstanceForm.SetStatusText(text);
             MainForm.InstanceForm.EndOperation();
             _inExecute = false;
@@ -45,7 +45,7 @@ namespace UniversalPackageBuilder3
         private void updater_NoUpdatesFound(object sender, EventArgs e)
         {
             string text = "您使用的是最新版.";
-            MainForm.Logger.LogSuccess(text, new object[0]);
+            MainForm.Logger.LogSuccess(text);
             MainForm.InstanceForm.SetStatusText(text);
             MainForm.InstanceForm.EndOperation();
             _inExecute = false;
@@ -54,7 +54,7 @@ namespace UniversalPackageBuilder3
         private void updater_UpdatesFound(object sender, EventArgs e)
         {
             string text = "发现软件新版本：" + Updater.Instance.Context.CurrentVersion;
-            MainForm.Logger.LogTip(text, new object[0]);
+            MainForm.Logger.LogTip(text);
             MainForm.InstanceForm.SetStatusText(text);
             MainForm.InstanceForm.EndOperation();
             _inExecute = false;

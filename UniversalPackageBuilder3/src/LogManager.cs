@@ -40,7 +40,7 @@ namespace UniversalPackageBuilder3
                 text = string.Format(text, param);
             }
             this._log.AddLogInfo(type.ToString(), GetColorSchema(type), text);
-            UpbLogging.Log(LogLevel.Message, text, new object[0]);
+            UpbLogging.Log(LogLevel.Message, text);
         }
 
         public static ColorSchema GetColorSchema(LogType type)
