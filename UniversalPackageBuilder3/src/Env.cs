@@ -38,7 +38,7 @@ namespace UniversalPackageBuilder3
             }
             catch (Exception e)
             {
-                MessageDialog.Error("打开文件 {0} 失败：{1}".FormatWith(new object[] { path, e.Message }));
+                MessageDialog.Error("打开文件 {0} 失败：{1}".FormatWith(path, e.Message));
                 return null;
             }
         }
@@ -51,7 +51,7 @@ namespace UniversalPackageBuilder3
             }
             catch (Exception e)
             {
-                MessageDialog.Error("打开文件 {0} 写入失败：{1}".FormatWith(new object[] { path, e.Message }));
+                MessageDialog.Error("打开文件 {0} 写入失败：{1}".FormatWith(path, e.Message));
                 return null;
             }
         }
