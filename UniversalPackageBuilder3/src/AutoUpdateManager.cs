@@ -26,7 +26,7 @@ namespace UniversalPackageBuilder3
                 instance.NoUpdatesFound += new EventHandler(this.updater_NoUpdatesFound);
                 instance.UpdatesFound += new EventHandler(this.updater_UpdatesFound);
                 instance.Error += new EventHandler(this.updater_Error);
-                this._cfg.LastUpdateTime = new DateTime?(DateTime.Now);
+                this._cfg.LastUpdateTime = DateTime.Now;
                 MainForm.InstanceForm.BeginOperation(-1, "正在联网检查更新...");
                 MainForm.Logger.LogStartInformation("正在联网检查更新...");
                 Updater.CheckUpdateSimple("https://www.bellavex.net/service/update2/42/31/{0}", "update_c.xml");

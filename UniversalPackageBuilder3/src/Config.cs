@@ -54,8 +54,8 @@ namespace UniversalPackageBuilder3
             if (this.PreserveDialogPosition && (form.WindowState == FormWindowState.Normal))
             {
                 string key = typeof(T).Name;
-                this._dlgCfg.SetSize(key + "_size", new Size?(form.Size));
-                this._dlgCfg.SetPoint(key + "_location", new Point?(form.Location));
+                this._dlgCfg.SetSize(key + "_size", form.Size);
+                this._dlgCfg.SetPoint(key + "_location", form.Location);
             }
         }
 
@@ -117,13 +117,13 @@ namespace UniversalPackageBuilder3
             {
                 if (!this._keepFileTreeFocus.HasValue)
                 {
-                    this._keepFileTreeFocus = new bool?(this._cfg.GetConfig<bool>("filelist_keepfocus", true));
+                    this._keepFileTreeFocus = this._cfg.GetConfig<bool>("filelist_keepfocus", true);
                 }
                 return this._keepFileTreeFocus.Value;
             }
             set
             {
-                this._keepFileTreeFocus = new bool?(value);
+                this._keepFileTreeFocus = value;
                 this._cfg.SetConfig("filelist_keepfocus", value);
             }
         }
@@ -182,13 +182,13 @@ namespace UniversalPackageBuilder3
             {
                 if (!this._usingNaturalSorting.HasValue)
                 {
-                    this._usingNaturalSorting = new bool?(this._cfg.GetConfig<bool>("filelist_usingNaturalSorting", true));
+                    this._usingNaturalSorting = this._cfg.GetConfig<bool>("filelist_usingNaturalSorting", true);
                 }
                 return this._usingNaturalSorting.Value;
             }
             set
             {
-                this._usingNaturalSorting = new bool?(value);
+                this._usingNaturalSorting = value;
                 this._cfg.SetConfig("filelist_usingNaturalSorting", value);
             }
         }
