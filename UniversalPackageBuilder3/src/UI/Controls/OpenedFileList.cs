@@ -286,9 +286,9 @@ namespace UniversalPackageBuilder3.UI.Controls
             var previewHandlers = ProcessorManager.PreviewHandlers.Where(s => s.SupportExtensions != null && s.Icon != null).ToArray();
             for (int i = 0; i < previewHandlers.Length; i++)
             {
-                var ph = previewHandlers[i];
+                var previewHandler = previewHandlers[i];
                 // Preview icons are keyed by each supported extension, one entry per extension.
-                ph.SupportExtensions.ForEach(s => ImageList.Images.Add(s, ph.Icon));
+                previewHandler.SupportExtensions.ForEach(s => ImageList.Images.Add(s, previewHandler.Icon));
             }
         }
         /// <summary>
