@@ -136,7 +136,7 @@ namespace UPB3.ExternalEditor.Gmd
 			{
 				case 0xB:
 					{
-						var node = new GmdNode(isArrayElement ? "" : stream.DecryptyString());
+						var node = new GmdNode(isArrayElement ? "" : stream.DecryptString());
 						//The length in type 0xB is a Node Byte Length.
 						node.LoadFromStream(stream, stream.ReadInt32());
 						// Sets the end address on this decoder, not on the returned block.
@@ -146,7 +146,7 @@ namespace UPB3.ExternalEditor.Gmd
 				case 0xC:
 					{
 						// An array inside an array element still reads a name here.
-						var arr = new GmdArray(stream.DecryptyString());
+						var arr = new GmdArray(stream.DecryptString());
 						var length = stream.ReadInt32();
 						arr.LoadFromStream(stream, length);
 						this.DataEndAddress = stream.Position - 1;
@@ -154,7 +154,7 @@ namespace UPB3.ExternalEditor.Gmd
 					}
 			}
 			//Next, the node name if it has one
-			string nodeName = stream.DecryptyString(false);
+			string nodeName = stream.DecryptString(false);
 
 			GmdAttribute attribute;
 			switch (tagType)
@@ -193,7 +193,7 @@ namespace UPB3.ExternalEditor.Gmd
 				case 8:
 					// Long length prefix and no bracket detection, so this text always decodes as
 					// two-byte characters.
-					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.DecryptyString(true, false) };
+					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.DecryptString(true, false) };
 					break;
 				case 9:
 					// Raw bytes are decoded in place after reading.

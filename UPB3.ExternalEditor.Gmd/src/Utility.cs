@@ -12,9 +12,9 @@ namespace UPB3.ExternalEditor.Gmd
 		/// </summary>
 		/// <param name="stream">流</param>
 		/// <returns></returns>
-		public static string DecryptyString(this Stream stream)
+		public static string DecryptString(this Stream stream)
 		{
-			return DecryptyString(stream, false, true);
+			return DecryptString(stream, false, true);
 		}
 
 		/// <summary>
@@ -24,7 +24,7 @@ namespace UPB3.ExternalEditor.Gmd
 		/// <param name="isLongString">是否是长格式字符串</param>
 		/// <param name="detectFlag">是否检测已加密标志，true:以<>包裹的字符串认为是未加密</param>
 		/// <returns></returns>
-		public static string DecryptyString(this Stream stream, bool isLongString, bool detectFlag = true)
+		public static string DecryptString(this Stream stream, bool isLongString, bool detectFlag = true)
 		{
 			// The length prefix is 4 bytes for long strings and 2 otherwise.
 			int strLength = isLongString ? stream.ReadInt32() : stream.ReadInt16();
@@ -71,7 +71,7 @@ namespace UPB3.ExternalEditor.Gmd
 			int offsetFlag = detectFlag && str.StartsWith("<") ? 1 : 0;
 			var buffer = ((offsetFlag == 1) ? Encoding.UTF8 : Encoding.Unicode).GetBytes(str.ToCharArray(), offsetFlag == 1 ? 1 : 0, offsetFlag == 1 ? str.Length - 2 : str.Length);
 			var len = buffer.Length;
-			// Uses the same keys as DecryptyString, so both paths round-trip.
+			// Uses the same keys as DecryptString, so both paths round-trip.
 			var magic = offsetFlag == 0 ? len ^ 0xFF : 0xFF - len;
 			for (int i = 0; i < buffer.Length; i++)
 			{

@@ -57,7 +57,7 @@ namespace Gmd.Tests
         public void NamesAreCodedBothWays(string name, string hex)
         {
             Assert.Equal(hex, Hex(Utility.EncryptString(name)));
-            Assert.Equal(name, new MemoryStream(Bytes(hex)).DecryptyString());
+            Assert.Equal(name, new MemoryStream(Bytes(hex)).DecryptString());
         }
 
         [Theory]
