@@ -31,26 +31,26 @@ namespace UPB3.ExternalEditor.Gmd
 			var buffer = stream.ReadBuffer(strLength);
 
 			// Each byte is XORed with the length XOR 0xFF; for 3 bytes the key is 0xFC.
-			var magic = buffer.Length ^ 0xFF;
-			var temp = new byte[buffer.Length];
+			var key = buffer.Length ^ 0xFF;
+			var decoded = new byte[buffer.Length];
 			for (int i = 0; i < buffer.Length; i++)
 			{
-				temp[i] = (byte)(buffer[i] ^ magic);
+				decoded[i] = (byte)(buffer[i] ^ key);
 			}
 			if (detectFlag)
 			{
 				//检查是否有零，没有零的话就可以认为是没有加密
-				if (!temp.Any(s => s == 0))
+				if (!decoded.Any(s => s == 0))
 				{
-					magic = 0xFF - buffer.Length;
+					key = 0xFF - buffer.Length;
 					for (int i = 0; i < buffer.Length; i++)
 					{
-						temp[i] = (byte)(buffer[i] ^ magic);
+						decoded[i] = (byte)(buffer[i] ^ key);
 					}
-					return "<" + Encoding.ASCII.GetString(temp) + ">";
+					return "<" + Encoding.ASCII.GetString(decoded) + ">";
 				}
 			}
-			return Encoding.Unicode.GetString(temp);
+			return Encoding.Unicode.GetString(decoded);
 		}
 
 		/// <summary>
@@ -72,10 +72,10 @@ namespace UPB3.ExternalEditor.Gmd
 			var buffer = ((offsetFlag == 1) ? Encoding.UTF8 : Encoding.Unicode).GetBytes(str.ToCharArray(), offsetFlag == 1 ? 1 : 0, offsetFlag == 1 ? str.Length - 2 : str.Length);
 			var len = buffer.Length;
 			// Uses the same keys as DecryptString, so both paths round-trip.
-			var magic = offsetFlag == 0 ? len ^ 0xFF : 0xFF - len;
+			var key = offsetFlag == 0 ? len ^ 0xFF : 0xFF - len;
 			for (int i = 0; i < buffer.Length; i++)
 			{
-				buffer[i] = (byte)(buffer[i] ^ magic);
+				buffer[i] = (byte)(buffer[i] ^ key);
 			}
 			byte[] header = longString ? BitConverter.GetBytes(len) : BitConverter.GetBytes((short)len);
 
@@ -88,10 +88,10 @@ namespace UPB3.ExternalEditor.Gmd
 		{
 			// Decode changes the buffer in place, while Encode returns a new array; XOR with the
 			// same key undoes itself.
-			var desc = 0xFF ^ buffer.Length;
+			var key = 0xFF ^ buffer.Length;
 			for (int i = 0; i < buffer.Length; i++)
 			{
-				buffer[i] = (byte)(desc ^ buffer[i]);
+				buffer[i] = (byte)(key ^ buffer[i]);
 			}
 			return buffer;
 		}
@@ -101,13 +101,13 @@ namespace UPB3.ExternalEditor.Gmd
 		public static byte[] Encode(this byte[] buffer)
 		{
 
-			var desc = 0xFF ^ buffer.Length;
-			var buffer2 = new byte[buffer.Length];
+			var key = 0xFF ^ buffer.Length;
+			var encoded = new byte[buffer.Length];
 			for (int i = 0; i < buffer.Length; i++)
 			{
-				buffer2[i] = (byte)(desc ^ buffer[i]);
+				encoded[i] = (byte)(key ^ buffer[i]);
 			}
-			return buffer2;
+			return encoded;
 		}
 
 		public static bool Compare(byte[] src, byte[] dest)
