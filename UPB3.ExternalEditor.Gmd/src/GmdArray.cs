@@ -27,8 +27,8 @@ namespace UPB3.ExternalEditor.Gmd
 			// Reads elements until the given byte range is used up, so the range must end exactly
 			// on an element boundary or the last read runs past it.
 			this.DataBeginAddress = stream.Position;
-			long sizeLimit2 = stream.Position + sizeLimit;
-			while (stream.Position < sizeLimit2)
+			long endPosition = stream.Position + sizeLimit;
+			while (stream.Position < endPosition)
 			{
 				var node = new GmdArrayElement();
 				node.LoadFromStream(stream);

@@ -28,16 +28,16 @@ namespace UPB3.ExternalEditor.Gmd
 		}
 		public void LoadFromStream(Stream stream)
 		{
-			var flag = stream.ReadInt32();
+			var marker = stream.ReadInt32();
 			// Rewinds so the root reader sees the marker again; it checks the marker itself.
 			stream.Position = 0;
-			if (flag == 0x01014454)
+			if (marker == 0x01014454)
 			{
 				var node = new GmdNode();
 				node.LoadFromStream(stream, (int)stream.Length);
 				Root = node;
 			}
-			else if (flag == 0x01014154)
+			else if (marker == 0x01014154)
 			{
 				var array = new GmdArray();
 				// An array root spans the whole stream.

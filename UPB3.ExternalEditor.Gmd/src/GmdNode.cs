@@ -33,10 +33,10 @@ namespace UPB3.ExternalEditor.Gmd
 			this.DataBeginAddress = stream.Position;
 			var cur = stream.Position;
 			// The block must end exactly here; the check after the loop enforces it.
-			long sizeLimit2 = cur + sizeLimit;
+			long endPosition = cur + sizeLimit;
 			//1.检查开始是否是指定的TAG
-			var flag = stream.ReadInt32();
-			Assert(flag == 0x01014454, "Oops....Tag居然不是TD？");
+			var marker = stream.ReadInt32();
+			Assert(marker == 0x01014454, "Oops....Tag居然不是TD？");
 
 			//2.读取节点个数
 			var nodeCount = stream.ReadInt16();
@@ -49,7 +49,7 @@ namespace UPB3.ExternalEditor.Gmd
 			}
 
 			this.DataEndAddress = stream.Position - 1;
-			Assert(stream.Position == sizeLimit2, "退出时位置不匹配");
+			Assert(stream.Position == endPosition, "退出时位置不匹配");
 		}
 		public void AddNode(GmdNodeBase node)
 		{
