@@ -31,9 +31,8 @@ namespace UPB3.ExternalEditor.Gmd
 			if (stream == null) { throw new System.ArgumentNullException("stream"); }
 			if (!stream.CanRead) { throw new System.InvalidOperationException(); }
 			this.DataBeginAddress = stream.Position;
-			var cur = stream.Position;
 			// The block must end exactly here; the check after the loop enforces it.
-			long endPosition = cur + sizeLimit;
+			long endPosition = stream.Position + sizeLimit;
 			//1.检查开始是否是指定的TAG
 			var marker = stream.ReadInt32();
 			Assert(marker == 0x01014454, "Oops....Tag居然不是TD？");

@@ -147,8 +147,7 @@ namespace UPB3.ExternalEditor.Gmd
 					{
 						// An array inside an array element still reads a name here.
 						var arr = new GmdArray(stream.DecryptString());
-						var length = stream.ReadInt32();
-						arr.LoadFromStream(stream, length);
+						arr.LoadFromStream(stream, stream.ReadInt32());
 						this.DataEndAddress = stream.Position - 1;
 						return arr;
 					}
