@@ -218,9 +218,9 @@ namespace UPB3.ExternalEditor.Gmd
 			attribute.DataEndAddress = stream.Position - 1;
 			return attribute;
 		}
-		protected void Assert(bool show, string message)
+		protected void Assert(bool condition, string message)
 		{
-			if (!show)
+			if (!condition)
 			{
 				throw new ApplicationException(message);
 			}
