@@ -14,10 +14,10 @@ namespace UPB3.ExternalEditor.Gmd
 
 		public GmdArrayElement() : base("", GmdNodeType.Array)
 		{
-			this.ArrayElement = new List<GmdNodeBase>();
+			this.Nodes = new List<GmdNodeBase>();
 		}
 
-		public List<GmdNodeBase> ArrayElement
+		public List<GmdNodeBase> Nodes
 		{
 			get;
 			private set;
@@ -32,8 +32,8 @@ namespace UPB3.ExternalEditor.Gmd
 
 			// Every element must open with this marker; any other value stops the load.
 			Assert(stream.ReadInt32() == 0x01014154, "纳尼？居然不是TA？？");
-			var eleCount = stream.ReadInt32();
-			for (int i = 0; i < eleCount; i++)
+			var nodeCount = stream.ReadInt32();
+			for (int i = 0; i < nodeCount; i++)
 			{
 				// True tells DecodeBlock the child has no name.
 				var block = DecodeBlock(stream, true);
@@ -45,18 +45,18 @@ namespace UPB3.ExternalEditor.Gmd
 		public void AddNode(GmdNodeBase node)
 		{
 			node.StateChanged += this.node_StateChanged;
-			this.ArrayElement.Add(node);
+			this.Nodes.Add(node);
 		}
 
 		public void RemoveNode(GmdNodeBase node)
 		{
 			node.StateChanged -= this.node_StateChanged;
-			this.ArrayElement.Remove(node);
+			this.Nodes.Remove(node);
 		}
 
 		private void node_StateChanged(object sender, System.EventArgs e)
 		{
-			IsChanged = ArrayElement.Any(s => s.IsChanged);
+			IsChanged = Nodes.Any(s => s.IsChanged);
 		}
 
 		public override int DataBytesLength
@@ -66,7 +66,7 @@ namespace UPB3.ExternalEditor.Gmd
 				// 8 covers the marker and the child count.
 				return
 					+8 //节头长度
-					+ ArrayElement.Sum(s => s.DataBytesLength);
+					+ Nodes.Sum(s => s.DataBytesLength);
 			}
 		}
 
@@ -74,16 +74,16 @@ namespace UPB3.ExternalEditor.Gmd
 		{
 			Trace.TraceInformation($"开始写入当前数组节点【{NodeName.DefaultForEmpty("<无名称节点>")}】，写入前位置：0x{stream.GetPositionString()}");
 			stream.Write(0x01014154);
-			stream.Write(ArrayElement.Count);
+			stream.Write(Nodes.Count);
 
-			ArrayElement.ForEach(s => s.WriteToStream(stream));
+			Nodes.ForEach(s => s.WriteToStream(stream));
 			Trace.TraceInformation($"结束写入当前数组节点【{NodeName.DefaultForEmpty("<无名称节点>")}】，写入后位置：0x{stream.GetPositionString()}");
 		}
 
 		public override object Clone()
 		{
 			var arr = new GmdArrayElement();
-			foreach (var x in this.ArrayElement)
+			foreach (var x in this.Nodes)
 			{
 				arr.AddNode(x.Clone() as GmdNodeBase);
 			}

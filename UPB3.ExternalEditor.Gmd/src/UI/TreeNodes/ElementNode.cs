@@ -8,7 +8,7 @@ namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
         public ElementNode(GmdFile file, GmdNodeBase node) : base(file, node)
         {
             var element = node as GmdArrayElement;
-            AppendChildren(this, element.ArrayElement);
+            AppendChildren(this, element.Nodes);
         }
     }
 }
