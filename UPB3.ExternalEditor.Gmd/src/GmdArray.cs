@@ -107,7 +107,7 @@ namespace UPB3.ExternalEditor.Gmd
 			//如果是引用写入，则输出0xC作为标签头
 			if (writeTagHeader)
 			{
-				stream.WriteByte(12);
+				stream.WriteByte((byte)GmdNodeType.Array);
 				// The name and length are always written, as the reader always reads them; an
 				// unnamed array gets an empty name, which reads back as "<>".
 				stream.Write(Utility.EncryptString(NodeName ?? string.Empty));

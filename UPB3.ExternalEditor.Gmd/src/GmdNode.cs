@@ -97,7 +97,7 @@ namespace UPB3.ExternalEditor.Gmd
 			{
 				// The length written after the name is 6 plus the children, matching the byte
 				// range LoadFromStream expects after the length field.
-				stream.WriteByte(0xB);
+				stream.WriteByte((byte)GmdNodeType.Data);
 
 				//作为子元素，不写入节点名，但是长度还是要写入
 				if (!string.IsNullOrEmpty(NodeName))

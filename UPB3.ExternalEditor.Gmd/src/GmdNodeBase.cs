@@ -134,7 +134,7 @@ namespace UPB3.ExternalEditor.Gmd
 			//If this is type 0xB, it's a node list
 			switch (tagType)
 			{
-				case 0xB:
+				case (int)GmdNodeType.Data:
 					{
 						var node = new GmdNode(isArrayElement ? "" : stream.DecryptString());
 						//The length in type 0xB is a Node Byte Length.
@@ -143,7 +143,7 @@ namespace UPB3.ExternalEditor.Gmd
 						this.DataEndAddress = stream.Position - 1;
 						return node;
 					}
-				case 0xC:
+				case (int)GmdNodeType.Array:
 					{
 						// An array inside an array element still reads a name here.
 						var arr = new GmdArray(stream.DecryptString());
@@ -158,56 +158,56 @@ namespace UPB3.ExternalEditor.Gmd
 			GmdAttribute attribute;
 			switch (tagType)
 			{
-				case 1:
+				case (int)GmdNodeType.Bool:
 					// Each fixed-size type is preceded by its length, which must match or loading
 					// stops.
 					Assert(stream.ReadInt32() == 4, "0x1标签类型，但长度不为4字节，位置：0x" + addr.ToString("X8"));
 					// Only a stored value of 1 reads as true.
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = (stream.ReadInt32() == 1) };
 					break;
-				case 2:
+				case (int)GmdNodeType.Byte:
 					Assert(stream.ReadInt32() == 1, "0x2标签类型，但长度不为2字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = (byte)stream.ReadByte() };
 					break;
-				case 3:
+				case (int)GmdNodeType.Char:
 					Assert(stream.ReadInt32() == 2, "0x3标签类型，但长度不为2字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = (char)stream.ReadInt16() };
 					break;
-				case 4:
+				case (int)GmdNodeType.Word:
 					Assert(stream.ReadInt32() == 2, "0x4标签类型，但长度不为2字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadUInt16() };
 					break;
-				case 5:
+				case (int)GmdNodeType.Short:
 					Assert(stream.ReadInt32() == 2, "0x5标签类型，但长度不为2字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadInt16() };
 					break;
-				case 6:
+				case (int)GmdNodeType.DWord:
 					Assert(stream.ReadInt32() == 4, "0x6标签类型，但长度不为4字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadUInt32() };
 					break;
-				case 7:
+				case (int)GmdNodeType.Int:
 					Assert(stream.ReadInt32() == 4, "0x7标签类型，但长度不为4字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadInt32() };
 					break;
-				case 8:
+				case (int)GmdNodeType.String:
 					// Long length prefix and no bracket detection, so this text always decodes as
 					// two-byte characters.
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.DecryptString(true, false) };
 					break;
-				case 9:
+				case (int)GmdNodeType.Buffer:
 					// Raw bytes are decoded in place after reading.
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadBuffer(stream.ReadInt32()).Decode() };
 					break;
-				case 14:
+				case (int)GmdNodeType.Int64:
 					Assert(stream.ReadInt32() == 8, "0xe标签类型，但长度不为8字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadInt64() };
 					break;
-				case 17:
+				case (int)GmdNodeType.UInt64:
 					Assert(stream.ReadInt32() == 8, "0x11标签类型，但长度不为8字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = BitConverter.ToUInt64(stream.ReadBuffer(8), 0) };
 					break;
 
-				case 15:
+				case (int)GmdNodeType.Double:
 					Assert(stream.ReadInt32() == 8, "0xF标签类型，但长度不为4字节，位置：0x" + addr.ToString("X8"));
 					attribute = new GmdAttribute(nodeName, (GmdNodeType)(byte)tagType) { Value = stream.ReadDouble() };
 					break;
