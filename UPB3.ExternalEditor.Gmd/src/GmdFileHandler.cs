@@ -20,7 +20,7 @@ namespace UPB3.ExternalEditor.Gmd
 		{
 			// Keeps the form of the last preview created.
 			this._mainForm = parentForm;
-			return new FileEditor() { PreviewHandler = (IPreviewHandler)this };
+			return new FileEditor() { PreviewHandler = this };
 		}
 		#region IBasicInfo
 		public new string Name
