@@ -23,11 +23,11 @@ namespace UPB3.ExternalEditor.Gmd
 			return new FileEditor() { PreviewHandler = this };
 		}
 		#region IBasicInfo
-		public new string Name
+		public string Name
 		{
 			get { return "GMD&TXD文件"; }
 		}
-		public new string Description
+		public string Description
 		{
 			get { return "提供对GMD/TXD类加密配置文件的编辑支持"; }
 		}
