@@ -13,9 +13,9 @@ namespace UPB3.ExternalEditor.Gmd
 	{
 		public override void Connect()
 		{
-			var toolui = new ToolStripMenuItem("GMD/TXD编辑器", Resources._079);
-			toolui.Click += this.menu_Click;
-			this.MainForm.ToolbarToolMenu.DropDownItems.Add(toolui);
+			var menuItem = new ToolStripMenuItem("GMD/TXD编辑器", Resources._079);
+			menuItem.Click += this.menu_Click;
+			this.MainForm.ToolbarToolMenu.DropDownItems.Add(menuItem);
 		}
 
 		private void menu_Click(object sender, System.EventArgs e)
