@@ -150,7 +150,7 @@ namespace UPB3.ExternalEditor.Gmd.UI
             // other views or stale drags are ignored.
             if (e.Data.GetDataPresent(typeof(Guid)) && (Guid)e.Data.GetData(typeof(Guid)) == _dragGuid)
             {
-                var src = _src;
+                var src = _dragSrc;
                 var pt = PointToClient(new System.Drawing.Point(e.X, e.Y));
                 var dest = GetNodeAt(pt) as NodeBase;
                 if (dest == null)
@@ -188,12 +188,12 @@ namespace UPB3.ExternalEditor.Gmd.UI
         /// </summary>
         private void FileTreeView_DragDrop(object sender, DragEventArgs e)
         {
-            var item = _src;
+            var item = _dragSrc;
             var pt = PointToClient(new System.Drawing.Point(e.X, e.Y));
             var dest = GetNodeAt(pt) as NodeBase;
             // The drag source is cleared before any early return, so a refused drop leaves no drag
             // pending.
-            _src = null;
+            _dragSrc = null;
             // Dropped files carry no source node; they are left to the control that holds this view.
             if (item == null)
             {
@@ -222,7 +222,7 @@ namespace UPB3.ExternalEditor.Gmd.UI
         {
             if (e.Data.GetDataPresent(typeof(Guid)) && (Guid)e.Data.GetData(typeof(Guid)) == _dragGuid)
             {
-                var src = _src;
+                var src = _dragSrc;
                 System.Drawing.Point pt = PointToClient(new System.Drawing.Point(e.X, e.Y));
                 var dest = GetNodeAt(pt) as NodeBase;
                 if (dest == null)
@@ -256,7 +256,7 @@ namespace UPB3.ExternalEditor.Gmd.UI
         GmdFile _file;
 
         ImageList icons;
-        NodeBase _src = null;
+        NodeBase _dragSrc = null;
         NodeBase _copySrc = null;
         NodeBase _cutSrc = null;
         Guid _dragGuid;
@@ -301,13 +301,13 @@ namespace UPB3.ExternalEditor.Gmd.UI
         private void FileTreeView_ItemDrag(object sender, ItemDragEventArgs e)
         {
             var it = e.Item as NodeBase;
-            _src = null;
+            _dragSrc = null;
             // A new token for each drag lets the drag handlers tell this drag from any other data
             // of the same type.
             _dragGuid = Guid.NewGuid();
             if (it != null)
             {
-                _src = it;
+                _dragSrc = it;
 
                 DoDragDrop(_dragGuid, DragDropEffects.Move | DragDropEffects.Copy);
             }
