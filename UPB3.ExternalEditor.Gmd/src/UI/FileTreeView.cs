@@ -370,9 +370,9 @@ namespace UPB3.ExternalEditor.Gmd.UI
             // asking for a name or type.
             if (node is GmdArray)
             {
-                GmdArrayElement reParent = new GmdArrayElement();
-                reParent.AddNode(new GmdNode());
-                SelectedNode = sel.AcceptAdd(reParent);
+                GmdArrayElement ele = new GmdArrayElement();
+                ele.AddNode(new GmdNode());
+                SelectedNode = sel.AcceptAdd(ele);
                 return;
             }
             // Inside an element, an unnamed empty node is added directly.
@@ -414,20 +414,20 @@ namespace UPB3.ExternalEditor.Gmd.UI
 
         private void Ctx_Opening(object sender, CancelEventArgs e)
         {
-            var obj = SelectedNode as NodeBase;
+            var sel = SelectedNode as NodeBase;
             // The file root has no menu actions, and no menu opens without a selection.
-            if (obj == null || obj is FileNode)
+            if (sel == null || sel is FileNode)
             {
                 e.Cancel = true;
                 return;
             }
-            ctxAdd.Enabled = obj.CanAddElement;
-            ctxRename.Enabled = obj.CanRename;
+            ctxAdd.Enabled = sel.CanAddElement;
+            ctxRename.Enabled = sel.CanRename;
             // Paste is enabled only when the pending node is one this target accepts, and not for a
             // cut node onto itself or into its own subtree.
-            ctxPaste.Enabled = obj.CanAccept((_cutSrc ?? _copySrc)?.Node) && obj != _cutSrc && !obj.IsDescendantOf(_cutSrc);
-            ctxCut.Enabled = obj.CanRemove;
-            ctxRemove.Enabled = obj.CanRemove;
+            ctxPaste.Enabled = sel.CanAccept((_cutSrc ?? _copySrc)?.Node) && sel != _cutSrc && !sel.IsDescendantOf(_cutSrc);
+            ctxCut.Enabled = sel.CanRemove;
+            ctxRemove.Enabled = sel.CanRemove;
         }
 
         /// <summary>
