@@ -110,8 +110,7 @@ namespace UPB3.ExternalEditor.Gmd.UI.TreeNodes
                 }
                 else if (child is GmdArray)
                 {
-                    var node = new ArrayNode(File, child);
-                    parent.Nodes.Add(node);
+                    parent.Nodes.Add(new ArrayNode(File, child));
                 }
                 else if (child is GmdArrayElement)
                 {
