@@ -235,7 +235,7 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs
                             // Needs exactly 16 bytes: four Int32 values for left, top, right and
                             // bottom.
                             if (Buffer.Length == 16)
-                                Value = Value = new Padding(BitConverter.ToInt32(Buffer, 0), BitConverter.ToInt32(Buffer, 4),
+                                Value = new Padding(BitConverter.ToInt32(Buffer, 0), BitConverter.ToInt32(Buffer, 4),
                                                             BitConverter.ToInt32(Buffer, 8), BitConverter.ToInt32(Buffer, 12));
                             else
                                 Buffer = null;
