@@ -316,17 +316,17 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs
                     case GmdNodeType.Buffer:
                         // "10, 20" gives [10, 20] and an 8-byte Buffer. A wrong count of numbers
                         // leaves both Value and Buffer null.
-                        var splitted =
+                        var numbers =
                             value.Split(new[] {',', ' ', ';', '/', '\\'}, StringSplitOptions.RemoveEmptyEntries).Select(s => int.Parse(s)).ToArray();
-                        if (cbType.SelectedIndex == 13 && splitted.Length == 2)
+                        if (cbType.SelectedIndex == 13 && numbers.Length == 2)
                         {
-                            Value = splitted;
-                            Buffer = splitted.SelectMany(BitConverter.GetBytes).ToArray();
+                            Value = numbers;
+                            Buffer = numbers.SelectMany(BitConverter.GetBytes).ToArray();
                         }
-                        else if (cbType.SelectedIndex == 14 && splitted.Length == 4)
+                        else if (cbType.SelectedIndex == 14 && numbers.Length == 4)
                         {
-                            Value = splitted;
-                            Buffer = splitted.SelectMany(BitConverter.GetBytes).ToArray();
+                            Value = numbers;
+                            Buffer = numbers.SelectMany(BitConverter.GetBytes).ToArray();
                         }
                         break;
                     case GmdNodeType.Int64:
