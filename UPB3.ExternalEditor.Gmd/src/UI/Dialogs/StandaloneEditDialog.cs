@@ -16,7 +16,7 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs {
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripButton tsExportToTxt;
         private OpenFileDialog _ofd = new OpenFileDialog() { Filter = "GMD/TXD文件(*.gmd;*.txd)|*.gmd;*.txd;", Title = "打开 GMD/TXD 文件...." };
-        private HashSet<string> _accetpFileExts = new HashSet<string>() { "txd", "gmd" };
+        private HashSet<string> _acceptFileExts = new HashSet<string>() { "txd", "gmd" };
         public StandaloneEditDialog() {
             InitializeComponent();
             tsExportToTxt.Click += (s, e) => _editor.ExportToFile();
@@ -38,14 +38,14 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs {
             _editor.DragEnter += (_s, _e) => {
                 // A drag is accepted only when it carries a file whose extension is in the
                 // accepted set.
-                _e.Effect = (_e.Data as DataObject).HasAvailableFileItem(false, true, _accetpFileExts)
+                _e.Effect = (_e.Data as DataObject).HasAvailableFileItem(false, true, _acceptFileExts)
                     ? DragDropEffects.Copy
                     : DragDropEffects.None;
             };
             _editor.DragDrop += (ss, ee) => {
                 // Only the first matching file is opened. If none match, the current file stays
                 // loaded.
-                string item = (ee.Data as DataObject).GetAvailableFileItem(false, true, _accetpFileExts).FirstOrDefault();
+                string item = (ee.Data as DataObject).GetAvailableFileItem(false, true, _acceptFileExts).FirstOrDefault();
                 if (!item.IsNullOrEmpty()) {
                     _editor.File = item;
                 }
