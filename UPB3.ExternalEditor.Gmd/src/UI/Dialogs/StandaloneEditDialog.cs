@@ -42,10 +42,10 @@ namespace UPB3.ExternalEditor.Gmd.UI.Dialogs {
                     ? DragDropEffects.Copy
                     : DragDropEffects.None;
             };
-            _editor.DragDrop += (ss, ee) => {
+            _editor.DragDrop += (_s, _e) => {
                 // Only the first matching file is opened. If none match, the current file stays
                 // loaded.
-                string item = (ee.Data as DataObject).GetAvailableFileItem(false, true, _acceptFileExts).FirstOrDefault();
+                string item = (_e.Data as DataObject).GetAvailableFileItem(false, true, _acceptFileExts).FirstOrDefault();
                 if (!item.IsNullOrEmpty()) {
                     _editor.File = item;
                 }
