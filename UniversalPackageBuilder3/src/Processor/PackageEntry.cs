@@ -81,7 +81,7 @@ namespace UniversalPackageBuilder3.Processor
                 // because a child's Restore may call Remove, which changes this collection while
                 // it is being walked.
                 _list.Keys.ToArray().ForEach(s => s.Restore());
-                RefreshNodeStauts();
+                RefreshNodeStatus();
             }
             else
             {
@@ -90,7 +90,7 @@ namespace UniversalPackageBuilder3.Processor
                     Remove();
                     return;
                 }
-                RefreshNodeStauts();
+                RefreshNodeStatus();
             }
         }
 
@@ -136,7 +136,7 @@ namespace UniversalPackageBuilder3.Processor
                     return;
                 _replacedFilePath = value;
                 _markRemoved = false;
-                RefreshNodeStauts();
+                RefreshNodeStatus();
                 OnChanged();
             }
         }
@@ -290,7 +290,7 @@ namespace UniversalPackageBuilder3.Processor
 
         private void entry_StatusChanged(object sender, EventArgs e)
         {
-            RefreshNodeStauts();
+            RefreshNodeStatus();
         }
 
         #region Member events
@@ -498,7 +498,7 @@ namespace UniversalPackageBuilder3.Processor
 
         private NodeStatus _status;
 
-        private void RefreshNodeStauts()
+        private void RefreshNodeStatus()
         {
             if (IsDirectory)
             {
@@ -577,14 +577,14 @@ namespace UniversalPackageBuilder3.Processor
                 Directory.CreateDirectory(LocalFilePath);
                 _list.Keys.ToArray().ForEach(s => s.MarkAsOrginal());
                 _markRemoved = false;
-                RefreshNodeStauts();
+                RefreshNodeStatus();
                 return;
             }
             if (!_replacedFilePath.IsNullOrEmpty() && File.Exists(_replacedFilePath))
                 File.Copy(_replacedFilePath, LocalFilePath, true);
             _markRemoved = false;
             _replacedFilePath = null;
-            RefreshNodeStauts();
+            RefreshNodeStatus();
         }
 
         public void MarkRemove()
@@ -592,7 +592,7 @@ namespace UniversalPackageBuilder3.Processor
             // Children are marked first, so the refresh below sees all of them as Deleted.
             List.Keys.ForEach(s => s.MarkRemove());
             _markRemoved = true;
-            RefreshNodeStauts();
+            RefreshNodeStatus();
         }
 
         public void AcceptChanges()
