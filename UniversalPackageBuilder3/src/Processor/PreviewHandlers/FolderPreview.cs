@@ -385,15 +385,15 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             UpdateStyleInfo(item);
         }
 
-        protected override void RegisteEvents()
+        protected override void RegisterEvents()
         {
-            base.RegisteEvents();
+            base.RegisterEvents();
 
             if (Package == null)
                 return;
 
             // At the package root CurrentEntry is null, so the package's events are watched.
-            // UnregisteEvents must take the same branch to detach what was attached here.
+            // UnregisterEvents must take the same branch to detach what was attached here.
             if (CurrentEntry == null)
             {
                 Package.NodeAdded += SyncNodeList;
@@ -439,9 +439,9 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             fileList.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
         }
 
-        protected override void UnregisteEvents()
+        protected override void UnregisterEvents()
         {
-            base.UnregisteEvents();
+            base.UnregisterEvents();
 
             if (Package == null)
                 return;

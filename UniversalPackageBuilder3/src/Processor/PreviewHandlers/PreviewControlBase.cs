@@ -25,12 +25,12 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             if (package == Package && nodeBase == NodeBase)
                 return;
 
-            UnregisteEvents();
+            UnregisterEvents();
 
             Package = package;
             NodeBase = nodeBase;
 
-            RegisteEvents();
+            RegisterEvents();
 
             UpdatePreview();
         }
@@ -60,7 +60,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             return true;
         }
 
-        protected virtual void UnregisteEvents()
+        protected virtual void UnregisterEvents()
         {
             if (CurrentEntry == null)
                 return;
@@ -72,7 +72,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             UpdatePreview();
         }
 
-        protected virtual void RegisteEvents()
+        protected virtual void RegisterEvents()
         {
             if (CurrentEntry == null)
                 return;
