@@ -565,7 +565,7 @@ namespace UniversalPackageBuilder3.Processor
         /// disk and commit their children. For a file, the replacement is copied over the local
         /// file.
         /// </summary>
-        public void MarkAsOrginal()
+        public void MarkAsOriginal()
         {
             if (_markRemoved)
             {
@@ -575,7 +575,7 @@ namespace UniversalPackageBuilder3.Processor
             if (IsDirectory)
             {
                 Directory.CreateDirectory(LocalFilePath);
-                _list.Keys.ToArray().ForEach(s => s.MarkAsOrginal());
+                _list.Keys.ToArray().ForEach(s => s.MarkAsOriginal());
                 _markRemoved = false;
                 RefreshNodeStatus();
                 return;
@@ -597,7 +597,7 @@ namespace UniversalPackageBuilder3.Processor
 
         public void AcceptChanges()
         {
-            MarkAsOrginal();
+            MarkAsOriginal();
         }
         protected virtual void OnChanged()
         {
