@@ -419,7 +419,7 @@ namespace UniversalPackageBuilder3.Processor
             while (read < length && (count = stream.Read(bytes, read, length - read)) > 0)
                 read += count;
             if (read != length)
-                throw new UnexceptStreamEndException();
+                throw new UnexpectedStreamEndException();
             return bytes;
         }
 
