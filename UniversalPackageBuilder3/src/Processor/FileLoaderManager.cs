@@ -44,8 +44,8 @@ namespace UniversalPackageBuilder3.Processor
         {
             // A loader with no filter goes under the empty key and is tried for every file, after
             // the extension-specific loaders. It is listed once its map inserts have succeeded.
-            var ext = loader.FileTypeFilter;
-            if (ext.IsEmpty())
+            var extensions = loader.FileTypeFilter;
+            if (extensions.IsEmpty())
             {
                 // SortedList keys use the loader's CompareTo. A second loader with the same
                 // priority and name makes Add throw ArgumentException, and so does a loader that
@@ -55,7 +55,7 @@ namespace UniversalPackageBuilder3.Processor
             }
             else
             {
-                ext.ForEach(s =>
+                extensions.ForEach(s =>
                     LoaderMap.GetValue(s, (_) => new SortedList<IFileLoader, object>())
                         .Add(loader, null));
             }
@@ -74,27 +74,27 @@ namespace UniversalPackageBuilder3.Processor
             // threads.
             lock (_lockObject)
             {
-                var l = LoaderMap.GetValue(IOUtility.GetExtensionWithoutDot(path));
-                if (l != null)
+                var loaders = LoaderMap.GetValue(IOUtility.GetExtensionWithoutDot(path));
+                if (loaders != null)
                 {
                     // Keys run in ascending CompareTo order, lowest Priority first. A priority-10
                     // loader runs before a 50 one, and a non-null result from the 50 one replaces
                     // the 10 result.
-                    foreach (var kv in l.Keys)
+                    foreach (var loader in loaders.Keys)
                     {
-                        if (context.Execute(kv))
+                        if (context.Execute(loader))
                             return context.CurrentObject;
                     }
                 }
 
                 // Fallback loaders still run after the extension loaders unless one of those
                 // succeeded with SkipNext.
-                l = LoaderMap.GetValue("");
-                if (l != null)
+                loaders = LoaderMap.GetValue("");
+                if (loaders != null)
                 {
-                    foreach (var kv in l.Keys)
+                    foreach (var loader in loaders.Keys)
                     {
-                        if (context.Execute(kv))
+                        if (context.Execute(loader))
                             return context.CurrentObject;
                     }
                 }
@@ -112,22 +112,22 @@ namespace UniversalPackageBuilder3.Processor
             var context = new LoaderContext(path);
             lock (_lockObject)
             {
-                var l = LoaderMap.GetValue(IOUtility.GetExtensionWithoutDot(path));
-                if (l != null)
+                var loaders = LoaderMap.GetValue(IOUtility.GetExtensionWithoutDot(path));
+                if (loaders != null)
                 {
-                    foreach (var kv in l.Keys)
+                    foreach (var loader in loaders.Keys)
                     {
-                        if (context.Execute(kv))
+                        if (context.Execute(loader))
                             return (T)context.CurrentObject;
                     }
                 }
 
-                l = LoaderMap.GetValue("");
-                if (l != null)
+                loaders = LoaderMap.GetValue("");
+                if (loaders != null)
                 {
-                    foreach (var kv in l.Keys)
+                    foreach (var loader in loaders.Keys)
                     {
-                        if (context.Execute(kv))
+                        if (context.Execute(loader))
                             return (T)context.CurrentObject;
                     }
                 }

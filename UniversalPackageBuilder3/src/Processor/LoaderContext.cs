@@ -38,12 +38,12 @@ namespace UniversalPackageBuilder3.Processor
             // Set before the call, so during LoadFileContent the context already names the loader
             // that is running, even if it then throws or returns null.
             LastFileLoader = loader;
-            var r = loader.LoadFileContent(this);
+            var result = loader.LoadFileContent(this);
             // Null means the loader did not handle the file. CurrentObject keeps the earlier
             // result, and the next loader can read it.
-            if (r != null)
+            if (result != null)
             {
-                CurrentObject = r;
+                CurrentObject = result;
                 // True only when the loader produced a result and asks to stop the chain.
                 if (loader.SkipNext)
                     return true;
@@ -59,12 +59,12 @@ namespace UniversalPackageBuilder3.Processor
                 return false;
 
             LastFileLoader = loader;
-            var r = loader.LoadFileContent(this);
+            var result = loader.LoadFileContent(this);
             // Only a result of preferType counts. Null or any other type leaves CurrentObject
             // unchanged.
-            if (preferType.IsInstanceOfType(r))
+            if (preferType.IsInstanceOfType(result))
             {
-                CurrentObject = r;
+                CurrentObject = result;
                 if (loader.SkipNext)
                     return true;
             }
