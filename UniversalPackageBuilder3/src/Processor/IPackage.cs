@@ -15,7 +15,7 @@ namespace UniversalPackageBuilder3.Processor
         /// Adds child under parent; the overload without a parent adds the entry at the root.
         /// </summary>
         void AddEntry(IPackageEntry parent, IPackageEntry child);
-        void AddEntry(IPackageEntry package);
+        void AddEntry(IPackageEntry entry);
         /// <summary>
         /// 获取或设置包的路径。
         /// </summary>

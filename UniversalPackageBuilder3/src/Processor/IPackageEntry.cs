@@ -72,7 +72,7 @@ namespace UniversalPackageBuilder3.Processor
         /// missing.
         /// </summary>
         IPackageEntry FindNode(params string[] nodePathList);
-        IPackageEntry FindNode(string nodePathList);
+        IPackageEntry FindNode(string nodePath);
 
         IPackageEntry CreateEntry();
 

@@ -395,10 +395,10 @@ namespace UniversalPackageBuilder3.Processor
                 }
             return currentEntry;
         }
-        public IPackageEntry FindNode(string nodePathList)
+        public IPackageEntry FindNode(string nodePath)
         {
             // Both separators are accepted, e.g. "data/img\a.png" gives "data", "img" and "a.png".
-            return FindNode(nodePathList.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries));
+            return FindNode(nodePath.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         public void RemoveEntry(IPackageEntry entry)

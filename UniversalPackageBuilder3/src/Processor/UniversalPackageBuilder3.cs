@@ -298,22 +298,22 @@ namespace UniversalPackageBuilder3.Processor
         /// </summary>
         public IPackageEntry SelectPath(string path)
         {
-            string[] s = path.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries); ;
-            if (s.Length == 0)
+            string[] segments = path.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries); ;
+            if (segments.Length == 0)
             {
                 return null;
             }
             IPackageEntry entry = null;
-            for (int i = 0; i < s.Length; i++)
+            for (int i = 0; i < segments.Length; i++)
             {
-                IPackageEntry node = entry == null ? this[s[i]] : entry[s[i]];
+                IPackageEntry node = entry == null ? this[segments[i]] : entry[segments[i]];
                 if (node == null)
                 {
                     node = new PackageEntry()
                     {
-                        FileName = s[i],
-                        DirectoryName = i == 0 ? string.Empty : Enumerable.Take(s, i).Join("\\"),
-                        IsDirectory = i < (s.Length - 1)
+                        FileName = segments[i],
+                        DirectoryName = i == 0 ? string.Empty : Enumerable.Take(segments, i).Join("\\"),
+                        IsDirectory = i < (segments.Length - 1)
                     };
                     if (entry == null)
                     {
@@ -385,7 +385,7 @@ namespace UniversalPackageBuilder3.Processor
             // cancels includeSelf.
             string dirname = (includeSelf ? System.IO.Path.GetDirectoryName(path) : path).EnsureEndWith("\\");
             string[] files = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories);
-            string[] replace = files.Select(s => s.Remove(0, dirname.Length).Replace(System.IO.Path.DirectorySeparatorChar, '\\')).ToArray();
+            string[] relativePaths = files.Select(s => s.Remove(0, dirname.Length).Replace(System.IO.Path.DirectorySeparatorChar, '\\')).ToArray();
             if (progressReporter != null)
             {
                 // "#file" and "#delete" with a count of 0 mark the start of a phase. Each file
@@ -394,22 +394,22 @@ namespace UniversalPackageBuilder3.Processor
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string s = files[i];
-                FileInfo f = new FileInfo(s);
-                string r = replace[i];
-                string fullname = entry == null ? r : entry.FullPath + "\\" + r;
+                string sourceFile = files[i];
+                FileInfo fileInfo = new FileInfo(sourceFile);
+                string relativePath = relativePaths[i];
+                string fullname = entry == null ? relativePath : entry.FullPath + "\\" + relativePath;
                 if (progressReporter != null)
                 {
-                    progressReporter(files.Length, i + 1, s);
+                    progressReporter(files.Length, i + 1, sourceFile);
                 }
                 IPackageEntry file = this.SelectPath(fullname);
                 // Overwrite is asked only when the entry's local file already exists. A null
                 // callback overwrites without asking, unlike AddFile, where a null callback
                 // declines.
-                if (!File.Exists(file.LocalFilePath) || overwriteCallback == null || overwriteCallback(fullname, s))
+                if (!File.Exists(file.LocalFilePath) || overwriteCallback == null || overwriteCallback(fullname, sourceFile))
                 {
-                    file.ReplacedFilePath = s;
-                    file.Size = f.Length;
+                    file.ReplacedFilePath = sourceFile;
+                    file.Size = fileInfo.Length;
                 }
             }
             if (deletePreviousFile)
@@ -424,7 +424,7 @@ namespace UniversalPackageBuilder3.Processor
                 // among the imported files is offered, and it is marked only when deleteCallback
                 // returns true, so a null callback deletes nothing. entryLength adds 1 to skip the
                 // separator after the folder's path.
-                Enumerable.Select(list, s => s.FullPath.Remove(0, entryLength)).Except(replace, StringComparer.OrdinalIgnoreCase).ForEach(s =>
+                Enumerable.Select(list, s => s.FullPath.Remove(0, entryLength)).Except(relativePaths, StringComparer.OrdinalIgnoreCase).ForEach(s =>
                 {
                     if (deleteCallback == null || !deleteCallback(s))
                     {
@@ -452,9 +452,9 @@ namespace UniversalPackageBuilder3.Processor
         /// The parent is resolved from DirectoryName, and missing folders are created on the way.
         /// An empty DirectoryName puts the entry at the root.
         /// </summary>
-        public void AddEntry(IPackageEntry package)
+        public void AddEntry(IPackageEntry entry)
         {
-            AddEntry(SelectPath(package.DirectoryName), package);
+            AddEntry(SelectPath(entry.DirectoryName), entry);
         }
 
         /// <summary>
@@ -536,11 +536,11 @@ namespace UniversalPackageBuilder3.Processor
         /// </summary>
         public IPackageEntry GetNodeByPath(string path)
         {
-            var q = path.Split(new[] { '\\', '/', ';' }, StringSplitOptions.RemoveEmptyEntries).ToQueue();
+            var segments = path.Split(new[] { '\\', '/', ';' }, StringSplitOptions.RemoveEmptyEntries).ToQueue();
             IPackageEntry node = null;
-            while (q.Count > 0)
+            while (segments.Count > 0)
             {
-                node = node == null ? this[q.Dequeue()] : node[q.Dequeue()];
+                node = node == null ? this[segments.Dequeue()] : node[segments.Dequeue()];
                 if (node == null)
                 {
                     break;
