@@ -81,19 +81,19 @@ namespace UniversalPackageBuilder3.Processor
                 stream.Dispose();
                 // The arguments are read back from the completion event rather than from evt, so a
                 // Package that LoadCore replaces or clears is the one reported.
-                var ev2 = e.Argument as PackageOperationEventArgs;
+                var ea = e.Argument as PackageOperationEventArgs;
 
                 // Only a non-null package gets its Path and Handler set.
-                if (ev2.Package != null)
+                if (ea.Package != null)
                 {
-                    ev2.Package.Path = ev2.Path;
+                    ea.Package.Path = ea.Path;
                     // Subclasses must implement IFileHandler, or this cast throws.
-                    ev2.Package.Handler = (IFileHandler)this;
+                    ea.Package.Handler = (IFileHandler)this;
                 }
                 // Clearing Exception keeps an error from an earlier run from being read as this
                 // run's result.
                 this.Exception = null;
-                OnOperationFinished(); OnPackageOpened(ev2);
+                OnOperationFinished(); OnPackageOpened(ea);
             };
             // The stream is rewound before any event or worker runs, so subscribers and LoadCore
             // start at offset 0.
