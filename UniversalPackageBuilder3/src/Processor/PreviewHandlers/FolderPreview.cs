@@ -110,10 +110,10 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             if (sc.Count == 0)
                 return;
 
-            DataObject d = new DataObject();
-            d.SetFileDropList(sc);
+            DataObject data = new DataObject();
+            data.SetFileDropList(sc);
 
-            fileList.DoDragDrop(d, DragDropEffects.Copy);
+            fileList.DoDragDrop(data, DragDropEffects.Copy);
         }
 
         private void fileList_DoubleClick(object sender, EventArgs e)
@@ -171,8 +171,8 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
         {
             base.OnDragEnter(drgevent);
 
-            var node = drgevent.Data as DataObject;
-            if (!node.ContainsFileDropList())
+            var data = drgevent.Data as DataObject;
+            if (!data.ContainsFileDropList())
                 return;
             // Without Ctrl a drop adds items. With Ctrl it replaces the entry under the cursor.
             drgevent.Effect = drgevent.IsCtrlPressed() ? DragDropEffects.Link : DragDropEffects.Copy;
@@ -192,9 +192,9 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             }
 
             //替换模式
-            string[] pathes = (drgevent.Data as DataObject).GetAvailableFileItem(true, true, null).ToArray();
+            string[] paths = (drgevent.Data as DataObject).GetAvailableFileItem(true, true, null).ToArray();
             // Replace mode maps exactly one dragged path onto one entry.
-            if (pathes.Length != 1)
+            if (paths.Length != 1)
             {
                 drgevent.Effect = DragDropEffects.None;
                 MainForm.InstanceForm.SetStatusText("替换模式只能拖动一个文件或文件夹");
@@ -228,7 +228,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             }
             // A folder can only replace a folder and a file only a file. For a mismatch, the
             // message names the kind that matches what is being dragged.
-            if (Directory.Exists(pathes[0]) ^ targetNode.IsDirectory)
+            if (Directory.Exists(paths[0]) ^ targetNode.IsDirectory)
             {
                 drgevent.Effect = DragDropEffects.None;
                 MainForm.InstanceForm.SetStatusText("替换模式：请拖动到要替换的" + (targetNode.IsDirectory ? "文件" : "文件夹") + "上。");
@@ -245,7 +245,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
 
             //处理拖动添加文件(夹)
             bool replace = drgevent.IsCtrlPressed();
-            string[] pathes = (drgevent.Data as DataObject).GetAvailableFileItem(true, true, null).ToArray();
+            string[] paths = (drgevent.Data as DataObject).GetAvailableFileItem(true, true, null).ToArray();
 
             Point pt = fileList.PointToClient(new Point(drgevent.X, drgevent.Y));
             if (replace)
@@ -261,19 +261,19 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
 
                 // The kind check is repeated here. A mismatched pair is ignored, and only the
                 // first path is used.
-                if (node.IsDirectory && Directory.Exists(pathes[0]))
-                    _nodeBase.Package.AddDirectory(node, pathes[0], false, null, Question("是否要删除目标文件夹而新文件夹中没有的文件？", true),
+                if (node.IsDirectory && Directory.Exists(paths[0]))
+                    _nodeBase.Package.AddDirectory(node, paths[0], false, null, Question("是否要删除目标文件夹而新文件夹中没有的文件？", true),
                         s => true, MainForm.InstanceForm.AddDirectoryCallback);
 
-                if (!node.IsDirectory && File.Exists(pathes[0]))
-                    node.ReplacedFilePath = pathes[0];
+                if (!node.IsDirectory && File.Exists(paths[0]))
+                    node.ReplacedFilePath = paths[0];
             }
             else
             {
                 // The dispatcher stays open for the whole loop and is disposed once every path has
                 // been added.
                 using (MainForm.CreateUIDispatcher(0, "正在添加..."))
-                    pathes.ForEach(s =>
+                    paths.ForEach(s =>
                     {
                         if (Directory.Exists(s))
                             _nodeBase.Package.AddDirectory(_nodeBase.PackageEntry, s, true, null, false, null, MainForm.InstanceForm.AddDirectoryCallback);
@@ -367,9 +367,9 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             //解除每个子项的事件绑定
             foreach (ListViewItem item in fileList.Items)
             {
-                var s = item.Tag as IPackageEntry;
-                if (s != null)
-                    s.Changed -= PackageEntry_Changed;
+                var entry = item.Tag as IPackageEntry;
+                if (entry != null)
+                    entry.Changed -= PackageEntry_Changed;
             }
         }
 
