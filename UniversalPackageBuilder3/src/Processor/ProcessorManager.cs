@@ -117,8 +117,7 @@ namespace UniversalPackageBuilder3.Processor
         {
             // The first handler whose PreviewType has all bits of type wins. The extension is
             // checked only for DetailFileNode, and case is ignored.
-            IPreviewHandler handler = PreviewHandlers.FirstOrDefault(s => (s.PreviewType & type) == type && (type != NodeType.DetailFileNode || s.SupportExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase)));
-            return handler;
+            return PreviewHandlers.FirstOrDefault(s => (s.PreviewType & type) == type && (type != NodeType.DetailFileNode || s.SupportExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase)));
         }
 
         public static IShell[] Shells
