@@ -86,11 +86,10 @@ namespace UniversalPackageBuilder3.Processor
         public static void WriteToStreamAsUnicodeWithLengthPrefix(this string value, Stream fs)
         {
             var valueBuffer = Encoding.Unicode.GetBytes(value);
-            var length = valueBuffer.Length;
             // value.Length counts UTF-16 units, which is half the byte count, so this matches the
             // reader. For example, "ab" writes 2 and then 4 bytes.
             fs.Write(BitConverter.GetBytes(value.Length), 0, 4);
-            fs.Write(valueBuffer, 0, length);
+            fs.Write(valueBuffer, 0, valueBuffer.Length);
         }
 
         /// <summary>
