@@ -298,7 +298,7 @@ namespace UniversalPackageBuilder3.Processor
         /// </summary>
         public IPackageEntry SelectPath(string path)
         {
-            string[] segments = path.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries); ;
+            string[] segments = path.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
             if (segments.Length == 0)
             {
                 return null;
