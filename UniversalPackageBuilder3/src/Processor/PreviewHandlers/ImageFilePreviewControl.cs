@@ -97,7 +97,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
 
             if (img == null)
             {
-                tslInfo.Text = ("");
+                tslInfo.Text = "";
                 MainForm.InstanceForm.SetStatusText("无法显示预览");
                 return;
             }
