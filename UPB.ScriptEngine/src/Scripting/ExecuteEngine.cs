@@ -156,21 +156,21 @@ namespace UPB.ScriptEngine.Scripting
 
 				try
 				{
-					string[] proc = CommandLine.ParseCommandLine(line);
+					string[] segment = CommandLine.ParseCommandLine(line);
 
-					KeyValuePair<ActionBase, Action>? getProc = EngineManager.GetAction(proc[0]);
+					KeyValuePair<ActionBase, Action>? action = EngineManager.GetAction(segment[0]);
 
-					if (getProc == null)
+					if (action == null)
 					{
 						// An unknown command is reported in the catch block below and halts the
 						// whole script.
-						throw new InvalidOperationException("未知的命令 - " + proc[0]);
+						throw new InvalidOperationException("未知的命令 - " + segment[0]);
 					}
 
 					// SourceSegment is set right before the call because providers are shared
 					// instances.
-					getProc.Value.Key.SourceSegment = proc;
-					getProc.Value.Value();
+					action.Value.Key.SourceSegment = segment;
+					action.Value.Value();
 
 					if (IsTerminateRequest)
 					{
