@@ -13,17 +13,17 @@ namespace UPB.ScriptEngine.Scripting
         {
             // Parameter 1 selects the style and parameter 0 is the text; any other or missing
             // style shows plain information.
-            string action = GetParam(1);
+            string style = GetParam(1);
             string content = GetParam(0);
-            if (action == "error")
+            if (style == "error")
             {
                 UiInvoke(() => { FunctionalForm.Error(content); });
             }
-            else if (action == "alert")
+            else if (style == "alert")
             {
                 UiInvoke(() => { FunctionalForm.Stop(content); });
             }
-            else if (action == "question")
+            else if (style == "question")
             {
                 // Offsets are relative jumps from the line after the MessageBox; a missing or
                 // unparseable offset stops the script instead.
