@@ -114,14 +114,14 @@ namespace UPB.ScriptEngine.Scripting
                 return;
             }
             string path = GetParam(0);
-            string file = GetRelativeFileLocation(GetParam(1));
+            string folder = GetRelativeFileLocation(GetParam(1));
 
-            if (file.IsNullOrEmpty() || !Directory.Exists(file))
+            if (folder.IsNullOrEmpty() || !Directory.Exists(folder))
             {
-                file = SelectFolder();
+                folder = SelectFolder();
             }
 
-            if (file.IsNullOrEmpty() || !Directory.Exists(file))
+            if (folder.IsNullOrEmpty() || !Directory.Exists(folder))
             {
                 Engine.IsTerminateRequest = true;
                 return;
@@ -138,7 +138,7 @@ namespace UPB.ScriptEngine.Scripting
                 parent.IsDirectory = true;
             }
 
-            UiInvoke(() => Package.AddDirectory(parent, file, true, null, false, null, null));
+            UiInvoke(() => Package.AddDirectory(parent, folder, true, null, false, null, null));
         }
 
         [Action("replace")]
