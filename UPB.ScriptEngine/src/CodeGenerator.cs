@@ -173,10 +173,10 @@ namespace UPB.ScriptEngine
         /// 生成新添加文件的脚本
         /// </summary>
         /// <param name="sb">用于保存脚本内容的 StringBuilder</param>
-        /// <param name="entry">要查找的包条目</param>
-        private void GenerateNew(StringBuilder sb, List<IPackageEntry> entry)
+        /// <param name="entries">要查找的包条目</param>
+        private void GenerateNew(StringBuilder sb, List<IPackageEntry> entries)
         {
-            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.New).ToArray();
+            IPackageEntry[] nodes = entries.Where(s => s.Status == NodeStatus.New).ToArray();
             if (nodes.Length == 0)
             {
                 return;
@@ -222,10 +222,10 @@ namespace UPB.ScriptEngine
         /// 生成修改文件的脚本
         /// </summary>
         /// <param name="sb">用于保存脚本内容的 StringBuilder</param>
-        /// <param name="entry">要查找的包条目</param>
-        private void GenerateMod(StringBuilder sb, List<IPackageEntry> entry)
+        /// <param name="entries">要查找的包条目</param>
+        private void GenerateMod(StringBuilder sb, List<IPackageEntry> entries)
         {
-            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.Modified).ToArray();
+            IPackageEntry[] nodes = entries.Where(s => s.Status == NodeStatus.Modified).ToArray();
             if (nodes.Length == 0)
             {
                 return;
@@ -257,11 +257,11 @@ namespace UPB.ScriptEngine
         /// 生成删除文件的脚本
         /// </summary>
         /// <param name="sb">用于保存脚本内容的 StringBuilder</param>
-        /// <param name="entry">要查找的包条目</param>
-        private void GenerateDel(StringBuilder sb, List<IPackageEntry> entry)
+        /// <param name="entries">要查找的包条目</param>
+        private void GenerateDel(StringBuilder sb, List<IPackageEntry> entries)
         {
 
-            IPackageEntry[] nodes = entry.Where(s => s.Status == NodeStatus.Deleted).ToArray();
+            IPackageEntry[] nodes = entries.Where(s => s.Status == NodeStatus.Deleted).ToArray();
             if (nodes.Length == 0)
             {
                 return;
