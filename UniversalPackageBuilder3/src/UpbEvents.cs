@@ -22,7 +22,7 @@ namespace UniversalPackageBuilder3
             var e = new FetchAddinListEventArgs();
             if (FetchAddinList != null)
                 FetchAddinList(null, e);
-            return e.RegisteredAddin;
+            return e.RegistedAddin;
         }
     }
 
@@ -30,12 +30,12 @@ namespace UniversalPackageBuilder3
     {
         public FetchAddinListEventArgs()
         {
-            RegisteredAddin = new Dictionary<string, IEnumerable<IBasicInfo>>();
+            RegistedAddin = new Dictionary<string, IEnumerable<IBasicInfo>>();
         }
 
         /// <summary>
         /// 按类别名称保存的插件列表
         /// </summary>
-        public Dictionary<string, IEnumerable<IBasicInfo>> RegisteredAddin { get; private set; }
+        public Dictionary<string, IEnumerable<IBasicInfo>> RegistedAddin { get; private set; }
     }
 }

@@ -33,7 +33,7 @@ namespace UniversalPackageBuilder3.Processor
             AllFileLoaders = new List<IFileLoader>();
             // Lists every registered loader under the file loader category in the add-in list.
             UpbEvents.FetchAddinList += (s, e) =>
-                e.RegisteredAddin.Add("文件加载器", AllFileLoaders.Cast<IBasicInfo>());
+                e.RegistedAddin.Add("文件加载器", AllFileLoaders.Cast<IBasicInfo>());
         }
 
         /// <summary>

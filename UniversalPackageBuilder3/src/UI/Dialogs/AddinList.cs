@@ -18,9 +18,9 @@ namespace UniversalPackageBuilder3.UI.Dialogs
         {
             UpbEvents.FetchAddinList += (s, e) =>
             {
-                e.RegisteredAddin.Add("文件处理器", ProcessorManager.FileHandlers);
-                e.RegisteredAddin.Add("预览处理器", ProcessorManager.PreviewHandlers);
-                e.RegisteredAddin.Add("外壳扩展", ProcessorManager.Shells);
+                e.RegistedAddin.Add("文件处理器", ProcessorManager.FileHandlers);
+                e.RegistedAddin.Add("预览处理器", ProcessorManager.PreviewHandlers);
+                e.RegistedAddin.Add("外壳扩展", ProcessorManager.Shells);
             };
         }
 
