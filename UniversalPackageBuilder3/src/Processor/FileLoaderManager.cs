@@ -77,7 +77,7 @@ namespace UniversalPackageBuilder3.Processor
                 var loaders = LoaderMap.GetValue(IOUtility.GetExtensionWithoutDot(path));
                 if (loaders != null)
                 {
-                    // Keys run in ascending CompareTo order, lowest Priority first. A priority-10
+                    // Keys run in ascending CompareTo order, lowest Priporty first. A priority-10
                     // loader runs before a 50 one, and a non-null result from the 50 one replaces
                     // the 10 result.
                     foreach (var loader in loaders.Keys)

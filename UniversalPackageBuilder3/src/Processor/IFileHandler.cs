@@ -151,7 +151,7 @@ namespace UniversalPackageBuilder3.Processor
         /// <summary>
         /// 返回该文件加载器的优先级。数字越大，优先级越低。
         /// </summary>
-        int Priority { get; }
+        int Priporty { get; }
 
         /// <summary>
         /// When true, loaders after this one in priority order are not tried for the same file.

@@ -40,7 +40,7 @@ namespace UniversalPackageBuilder3.Processor
         /// 获取优先级次序。数值越大优先级越高。
         /// 优先级顺序相同的处理器，按名称排序，由前到后执行
         /// </summary>
-        public virtual int Priority
+        public virtual int Priporty
         {
             // Default priority for loaders that do not override it.
             get { return 50; }
@@ -69,7 +69,7 @@ namespace UniversalPackageBuilder3.Processor
             if (other == null) return 1;
             // The priority difference sets the order: 80 against 50 gives 30, so the 80 loader
             // sorts after the 50 one.
-            if (other.Priority != this.Priority) return this.Priority - other.Priority;
+            if (other.Priporty != this.Priporty) return this.Priporty - other.Priporty;
             // Ties are broken by a culture-sensitive name comparison. Equal priority and name
             // compare as 0, which SortedList treats as a duplicate key.
             return string.Compare(this.Name, other.Name);
