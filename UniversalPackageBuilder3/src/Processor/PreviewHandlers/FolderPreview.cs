@@ -385,15 +385,15 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             UpdateStyleInfo(item);
         }
 
-        protected override void RegisterEvents()
+        protected override void RegisteEvents()
         {
-            base.RegisterEvents();
+            base.RegisteEvents();
 
             if (Package == null)
                 return;
 
             // At the package root CurrentEntry is null, so the package's events are watched.
-            // UnregisterEvents must take the same branch to detach what was attached here.
+            // UnregisteEvents must take the same branch to detach what was attached here.
             if (CurrentEntry == null)
             {
                 Package.NodeAdded += SyncNodeList;
@@ -439,9 +439,9 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             fileList.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
         }
 
-        protected override void UnregisterEvents()
+        protected override void UnregisteEvents()
         {
-            base.UnregisterEvents();
+            base.UnregisteEvents();
 
             if (Package == null)
                 return;

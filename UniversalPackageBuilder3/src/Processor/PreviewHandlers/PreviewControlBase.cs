@@ -25,12 +25,12 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             if (package == Package && nodeBase == NodeBase)
                 return;
 
-            UnregisterEvents();
+            UnregisteEvents();
 
             Package = package;
             NodeBase = nodeBase;
 
-            RegisterEvents();
+            RegisteEvents();
 
             UpdatePreview();
         }
@@ -60,7 +60,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             return true;
         }
 
-        protected virtual void UnregisterEvents()
+        protected virtual void UnregisteEvents()
         {
             if (CurrentEntry == null)
                 return;
@@ -72,7 +72,7 @@ namespace UniversalPackageBuilder3.Processor.PreviewHandlers
             UpdatePreview();
         }
 
-        protected virtual void RegisterEvents()
+        protected virtual void RegisteEvents()
         {
             if (CurrentEntry == null)
                 return;
