@@ -76,7 +76,7 @@ namespace ScriptEngine.Tests
             var package = Env.CreatePackage();
             package.TempRoot = App.MakeFiles("a.txt", "A");
             package.SelectPath("a.txt");
-            package.MarkAsOriginal();
+            package.MarkAsOrginal();
             package.AddDirectory(null, Path.Combine(folder, "src", "newdir"), true, null, false, null, null);
             var script = Path.Combine(App.MakeFiles(), "gen.txt");
             new CodeGenerator(package) { IncludeNew = true, OptCopyLocal = true, AutoSave = true, SavePath = script }.Generate();
@@ -97,7 +97,7 @@ namespace ScriptEngine.Tests
             var package = Env.CreatePackage();
             package.TempRoot = App.MakeFiles("a.txt", "A", "x/k.txt", "K", "y/k.txt", "K");
             new[] { "a.txt", @"x\k.txt", @"y\k.txt" }.ToList().ForEach(s => package.SelectPath(s));
-            package.MarkAsOriginal();
+            package.MarkAsOrginal();
             package.AddFile(package.GetNodeByPath("x"), Path.Combine(folder, "x", "n.txt"), null);
             package.AddFile(package.GetNodeByPath("y"), Path.Combine(folder, "src", "n.txt"), null);
             package.GetNodeByPath("a.txt").ReplacedFilePath = Path.Combine(folder, "src", "a2.txt");
@@ -151,7 +151,7 @@ namespace ScriptEngine.Tests
             var package = Env.CreatePackage();
             package.TempRoot = root;
             new[] { "a.txt", "b.txt", "c.txt", @"d\e.txt" }.ToList().ForEach(s => package.SelectPath(s));
-            package.MarkAsOriginal();
+            package.MarkAsOrginal();
             package.AddFile(null, Path.Combine(changes, "n.txt"), null);
             package.GetNodeByPath("a.txt").ReplacedFilePath = Path.Combine(changes, "x.txt");
             package.GetNodeByPath(@"d\e.txt").ReplacedFilePath = Path.Combine(changes, "x.txt");

@@ -91,7 +91,7 @@ namespace UniversalPackageBuilder3.Processor
         /// <summary>
         /// Marks every entry Original, so the current state becomes the baseline for later changes.
         /// </summary>
-        void MarkAsOriginal();
+        void MarkAsOrginal();
         /// <summary>
         /// Returns false when the entry already exists and overwriteCallback declines to replace
         /// it.

@@ -5,7 +5,7 @@ using FSLib.Threading;
 namespace UniversalPackageBuilder3.Processor
 {
     /// <summary>
-    /// Change-tracking state of an entry, relative to the last AcceptChanges or MarkAsOriginal.
+    /// Change-tracking state of an entry, relative to the last AcceptChanges or MarkAsOrginal.
     /// </summary>
     public enum NodeStatus
     {
@@ -121,7 +121,7 @@ namespace UniversalPackageBuilder3.Processor
         /// </summary>
         void ReplaceWith(string path, bool deleteBeforeReplace);
         NodeStatus Status { get; }
-        void MarkAsOriginal();
+        void MarkAsOrginal();
 
         /// <summary>
         /// Marks the entry Deleted but keeps it in the tree until AcceptChanges.

@@ -565,7 +565,7 @@ namespace UniversalPackageBuilder3.Processor
         /// disk and commit their children. For a file, the replacement is copied over the local
         /// file.
         /// </summary>
-        public void MarkAsOriginal()
+        public void MarkAsOrginal()
         {
             if (_markRemoved)
             {
@@ -575,7 +575,7 @@ namespace UniversalPackageBuilder3.Processor
             if (IsDirectory)
             {
                 Directory.CreateDirectory(LocalFilePath);
-                _list.Keys.ToArray().ForEach(s => s.MarkAsOriginal());
+                _list.Keys.ToArray().ForEach(s => s.MarkAsOrginal());
                 _markRemoved = false;
                 RefreshNodeStatus();
                 return;
@@ -597,7 +597,7 @@ namespace UniversalPackageBuilder3.Processor
 
         public void AcceptChanges()
         {
-            MarkAsOriginal();
+            MarkAsOrginal();
         }
         protected virtual void OnChanged()
         {

@@ -334,9 +334,9 @@ namespace UniversalPackageBuilder3.Processor
         /// <summary>
         /// Initialized turns true only after every root entry has been marked as the baseline.
         /// </summary>
-        public void MarkAsOriginal()
+        public void MarkAsOrginal()
         {
-            SubList.ForEach(s => s.MarkAsOriginal());
+            SubList.ForEach(s => s.MarkAsOrginal());
             Initialized = true;
         }
 
