@@ -419,7 +419,7 @@ namespace UniversalPackageBuilder3.Processor
             while (read < length && (count = stream.Read(bytes, read, length - read)) > 0)
                 read += count;
             if (read != length)
-                throw new UnexpectedStreamEndException();
+                throw new UnexceptStreamEndException();
             return bytes;
         }
 
