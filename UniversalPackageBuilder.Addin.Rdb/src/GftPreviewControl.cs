@@ -74,13 +74,21 @@ namespace UniversalPackageBuilder.Addin.Rdb
         }
 
         /// <summary>
+        /// 当前选中的是否为GFT文件
+        /// </summary>
+        private bool IsPreviewingGft
+        {
+            get { return _nodeBase != null && _nodeBase.PackageEntry != null && _nodeBase.PackageEntry.FileName.EndsWith(".gft", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        /// <summary>
         /// 更新预览
         /// </summary>
         private void UpdatePreview()
         {
             // 换下的图片在换图后释放（资源图片每次取用都是新的副本，同样可以释放）
             Image oldImage = pbPreview.Image;
-            if (_nodeBase == null || _nodeBase.PackageEntry == null || !_nodeBase.PackageEntry.FileName.EndsWith(".gft", StringComparison.OrdinalIgnoreCase))
+            if (!IsPreviewingGft)
             {
                 pbPreview.Image = Resources.NoneImage;
                 oldImage.Dispose();
@@ -141,7 +149,7 @@ namespace UniversalPackageBuilder.Addin.Rdb
         private void ReplaceWithNewFile(string newFilePath)
         {
             // 未在预览GFT文件（尚未预览过、选中的是文件夹或其它文件）时没有可替换的文件
-            if (_nodeBase == null || _nodeBase.PackageEntry == null || !_nodeBase.PackageEntry.FileName.EndsWith(".gft", StringComparison.OrdinalIgnoreCase))
+            if (!IsPreviewingGft)
             {
                 Information("没有可替换的GFT文件。");
                 return;
