@@ -58,7 +58,7 @@ namespace UPB3.ExternalEditor.Gmd.UI
                 var dest = SelectedNode as NodeBase;
                 // A cut node is not pasted onto itself or into its own subtree, as a drop there is
                 // refused.
-                if (dest == _cutSrc || dest.IsDescendantOf(_cutSrc))
+                if (IsInCutSubtree(dest))
                 {
                     return;
                 }
@@ -262,6 +262,14 @@ namespace UPB3.ExternalEditor.Gmd.UI
         Guid _dragGuid;
 
         /// <summary>
+        /// 指定节点是否为剪切中的节点或其子节点
+        /// </summary>
+        bool IsInCutSubtree(NodeBase node)
+        {
+            return node == _cutSrc || node.IsDescendantOf(_cutSrc);
+        }
+
+        /// <summary>
         /// Setting a new file rebuilds the tree from its root node, expands it all and selects the
         /// root; null just clears the tree.
         /// </summary>
@@ -425,7 +433,7 @@ namespace UPB3.ExternalEditor.Gmd.UI
             ctxRename.Enabled = sel.CanRename;
             // Paste is enabled only when the pending node is one this target accepts, and not for a
             // cut node onto itself or into its own subtree.
-            ctxPaste.Enabled = sel.CanAccept((_cutSrc ?? _copySrc)?.Node) && sel != _cutSrc && !sel.IsDescendantOf(_cutSrc);
+            ctxPaste.Enabled = sel.CanAccept((_cutSrc ?? _copySrc)?.Node) && !IsInCutSubtree(sel);
             ctxCut.Enabled = sel.CanRemove;
             ctxRemove.Enabled = sel.CanRemove;
         }
